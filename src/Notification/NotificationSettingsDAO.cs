@@ -1,0 +1,80 @@
+using System;
+using System.Data.SqlClient;
+
+namespace TSMS_API.Web.Notification
+{
+    public class NotificationSettingsDAO
+    {
+        /// <summary>
+        /// Keys that are missing leave their defaults (null, 0, false). Unknown keys are ignored.
+        /// If a key appears more than once, the last row read wins. Bad port or SSL values throw.
+        /// </summary>
+        public NotificationSettings GetNotificationSettings()
+        {
+            NotificationSettings obj = new NotificationSettings();
+
+            SqlConnection conn = TSMS_API.Database.GetConnection();
+            conn.Open();
+
+            SqlCommand cmd = new SqlCommand("SELECT * FROM [NotificationSettings]", conn);
+            var dr = cmd.ExecuteReader();
+            while (dr.Read())
+            {
+                string key = Convert.ToString(dr["Key"]);
+                string value = Convert.ToString(dr["Value"]);
+
+                switch (key)
+                {
+                    case "mailFrom":
+                        obj.MailFrom = value;
+                        break;
+                    case "mailPwd":
+                        obj.MailPwd = value;
+                        break;
+                    case "serverAddress":
+                        obj.ServerAddress = value;
+                        break;
+                    case "serverPort":
+                        obj.ServerPort = Convert.ToInt32(value);
+                        break;
+                    case "enableSSL":
+                        obj.EnableSSL = Convert.ToBoolean(value);
+                        break;
+                    case "senderName":
+                        obj.SenderName = value;
+                        break;
+                }
+            }
+
+            dr.Close();
+            conn.Close();
+
+            return obj;
+        }
+
+        /// <summary>
+        /// Updates an existing key only; it never inserts. Returns false when the key is absent.
+        /// </summary>
+        public bool UpdateEmailSettings(string key, string value)
+        {
+            SqlConnection conn = TSMS_API.Database.GetConnection();
+            conn.Open();
+
+            SqlCommand cmd = new SqlCommand("UPDATE [NotificationSettings] SET [value]=@value WHERE [key]=@key", conn);
+            cmd.Parameters.AddWithValue("key", key);
+            cmd.Parameters.AddWithValue("value", value);
+
+            bool success = true;
+            
+
+            //執行更新
+            if (cmd.ExecuteNonQuery() <= 0)
+            {
+                success = false;
+            }
+            conn.Close();
+
+            return success;
+        }
+    }
+}
