@@ -9,7 +9,7 @@ using System.Dynamic;
 namespace TSMS_API.Web
 {
 
-    public class Util
+    public static class Util
     {
         /// <summary>
         /// A relative setting resolves against the working directory. The folder is created on
@@ -63,7 +63,7 @@ namespace TSMS_API.Web
         }
 
 
-        public static API.TableView<ExpandoObject> ToGenericTableView<T>(API.TableView<T> src)
+        public static API.TableView<ExpandoObject> ToGenericTableView<T>(this API.TableView<T> src)
         {
             // The default handler maps each column index i to the field _Data(i+1).
             return Util.ToGenericTableView<T>(src, (i, row, newRow) =>
@@ -77,7 +77,7 @@ namespace TSMS_API.Web
         /// the suffix of the _Data field to read, or 0 to skip. Output keys are 1-based: the third
         /// header reads _Data3 into Data3 by default.
         /// </summary>
-        public static API.TableView<ExpandoObject> ToGenericTableView<T>(API.TableView<T> src, Func<int, dynamic, ExpandoObject,int> handleRow)
+        public static API.TableView<ExpandoObject> ToGenericTableView<T>(this API.TableView<T> src, Func<int, dynamic, ExpandoObject,int> handleRow)
         {
             API.TableView<ExpandoObject> dst = new API.TableView<ExpandoObject>();
             dst.Headers = src.Headers;

@@ -19,7 +19,7 @@ namespace TSMS_API.Web.Notification
         {
             List<Notification> list = new List<Notification>();
 
-            SqlConnection conn = TSMS_API.Database.GetConnection();
+            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("SELECT * FROM [Notification] WHERE [tunnelId]=@tunnelId AND [moduleId]=@moduleId AND [subModuleId]=@subModuleId", conn);
@@ -46,7 +46,7 @@ namespace TSMS_API.Web.Notification
         {
             List<Notification> list = new List<Notification>();
 
-            SqlConnection conn = TSMS_API.Database.GetConnection();
+            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("SELECT * FROM [Notification] WHERE [moduleId]=@moduleId AND [subModuleId]=@subModuleId AND [otherKey]=@otherKey", conn);
@@ -74,7 +74,7 @@ namespace TSMS_API.Web.Notification
         {
             string name = "";
 
-            SqlConnection conn = TSMS_API.Database.GetConnection();
+            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("SELECT * FROM [Notification] WHERE [id]=@id", conn);
@@ -97,7 +97,7 @@ namespace TSMS_API.Web.Notification
         /// </summary>
         public int AddNotification(Notification notification)
         {
-            SqlConnection conn = TSMS_API.Database.GetConnection();
+            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("insert into [Notification] (moduleId, subModuleId, email, phone, tunnelId, otherKey) OUTPUT INSERTED.ID VALUES (@moduleId, @subModuleId, @email, @phone, @tunnelId, @otherKey)", conn);
@@ -120,7 +120,7 @@ namespace TSMS_API.Web.Notification
         /// </summary>
         public bool DelNotification(int id)
         {
-            SqlConnection conn = TSMS_API.Database.GetConnection();
+            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("delete from [Notification] where id=@id", conn);

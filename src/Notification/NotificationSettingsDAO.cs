@@ -13,7 +13,7 @@ namespace TSMS_API.Web.Notification
         {
             NotificationSettings obj = new NotificationSettings();
 
-            SqlConnection conn = TSMS_API.Database.GetConnection();
+            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("SELECT * FROM [NotificationSettings]", conn);
@@ -57,7 +57,7 @@ namespace TSMS_API.Web.Notification
         /// </summary>
         public bool UpdateEmailSettings(string key, string value)
         {
-            SqlConnection conn = TSMS_API.Database.GetConnection();
+            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("UPDATE [NotificationSettings] SET [value]=@value WHERE [key]=@key", conn);

@@ -7,8 +7,6 @@ using API = TSMS_API.API;
 using Inspect = TSMS_API.Inspect;
 using Rehabilitation = TSMS_API.Rehabilitation;
 using Shaft = TSMS_API.Shaft;
-using Common = TSMS_API.Common;
-using XLS = TSMS_API.XLS;
 
 namespace TSMS_API.Web.Reinforcement
 {

@@ -67,3 +67,38 @@ namespace TSMS_API.Web._VB
         internal static extern int LCMapString(int Locale, int dwMapFlags, [MarshalAs(UnmanagedType.VBByRefStr)] ref string lpSrcStr, int cchSrc, [MarshalAs(UnmanagedType.VBByRefStr)] ref string lpDestStr, int cchDest);
     }
 }
+
+namespace TSMS_API.Web._VB
+{
+    /// <summary>
+    /// Visual Basic's string functions, handed on to Microsoft.VisualBasic; vbLCMapString is
+    /// internal there, so its half-width mapping is written here.
+    /// </summary>
+    public sealed class Strings
+    {
+        public static string FormatNumber(object Expression, int NumDigitsAfterDecimal = -1,
+            TriState IncludeLeadingDigit = TriState.UseDefault, TriState UseParensForNegativeNumbers = TriState.UseDefault,
+            TriState GroupDigits = TriState.UseDefault)
+        {
+            return Microsoft.VisualBasic.Strings.FormatNumber(Expression, NumDigitsAfterDecimal,
+                (Microsoft.VisualBasic.TriState)IncludeLeadingDigit, (Microsoft.VisualBasic.TriState)UseParensForNegativeNumbers,
+                (Microsoft.VisualBasic.TriState)GroupDigits);
+        }
+
+        /// <summary>
+        /// Only LCMAP_HALFWIDTH (0x400000) is mapped: full-width ASCII forms and the ideographic
+        /// space become their half-width characters.
+        /// </summary>
+        internal static string vbLCMapString(System.Globalization.CultureInfo loc, int dwMapFlags, string sSrc)
+        {
+            if ((dwMapFlags & 0x400000) == 0 || sSrc == null) return sSrc;
+            char[] chars = sSrc.ToCharArray();
+            for (int i = 0; i < chars.Length; i++)
+            {
+                if (chars[i] >= '\uFF01' && chars[i] <= '\uFF5E') chars[i] = (char)(chars[i] - 0xFEE0);
+                else if (chars[i] == '\u3000') chars[i] = ' ';
+            }
+            return new string(chars);
+        }
+    }
+}

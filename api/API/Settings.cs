@@ -1,0 +1,15 @@
+namespace TSMS_API.API
+{
+    /// <summary>
+    /// The settings the caller sets at start; each has a plain default.
+    /// </summary>
+    public class Settings
+    {
+        public static Settings Instance { get; } = new Settings();
+
+        public string ConnectionString { get; set; } = "Data Source=tsms.db";
+
+        /// <summary>Folder for generated images and thumbnails.</summary>
+        public string OutputDir { get; set; } = "output";
+    }
+}
