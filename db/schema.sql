@@ -23,6 +23,10 @@ CREATE TABLE Shaft (id INTEGER PRIMARY KEY, tid INT NOT NULL, name NVARCHAR(100)
 CREATE TABLE Project (id INTEGER PRIMARY KEY, tid INT NOT NULL, tsid INT NOT NULL, kind INT NOT NULL, structtype INT NOT NULL DEFAULT 1, projtype INT NOT NULL DEFAULT 1, name NVARCHAR(100) NOT NULL);
 -- Named lists: ttype, structtype, NDT, report_type, drawingtype, drawingstructtype,
 -- drawingfiguretype, photo_type, StaticMapType, Monitor, ...
+-- Folders of stored files under API.Settings.FileRoot: infotype is a QueryService.TunnelInfoType
+-- (id 0, below the tunnel's folder) or a SystemBaseInfoType (with the system record's id).
+CREATE TABLE InfoFolder (infotype INT NOT NULL, id INT NOT NULL DEFAULT 0, folder NVARCHAR(200) NOT NULL);
+CREATE TABLE HintFigure (id INTEGER PRIMARY KEY, filename NVARCHAR(200) NOT NULL);
 CREATE TABLE SchemaList (listname NVARCHAR(50) NOT NULL, seriesid INT NOT NULL, name NVARCHAR(100) NOT NULL);
 
 -- Lining damage records (Inspect). judge: 'A' most severe, then 'B', then 'C'. size: crack width in mm.

@@ -11,5 +11,8 @@ namespace TSMS_API.API
 
         /// <summary>Folder for generated images and thumbnails.</summary>
         public string OutputDir { get; set; } = "output";
+
+        /// <summary>Root of the stored files (documents, drawings, photos); folders below it come from the rows.</summary>
+        public string FileRoot { get; set; } = "files";
     }
 }
