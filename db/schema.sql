@@ -31,3 +31,20 @@ CREATE TABLE SchemaList (listname NVARCHAR(50) NOT NULL, seriesid INT NOT NULL, 
 
 -- Lining damage records (Inspect). judge: 'A' most severe, then 'B', then 'C'. size: crack width in mm.
 CREATE TABLE TunInjure (id INTEGER PRIMARY KEY, tid INT NOT NULL, tsid INT NOT NULL, projid INT NOT NULL, sectorid INT NOT NULL, station REAL NOT NULL, injuretype NVARCHAR(50), size REAL NOT NULL DEFAULT 0, judge NVARCHAR(5) NOT NULL, imagefile NVARCHAR(200));
+
+-- Bookbase (TSMS_API.MaintainData): tunnel basic data
+-- One row of project info per tunnel; years and overburden may be NULL.
+CREATE TABLE TunnelProjectInfo (tid INT PRIMARY KEY, startcity NVARCHAR(50), endcity NVARCHAR(50), startstation NVARCHAR(20), endstation NVARCHAR(20), tgrade NVARCHAR(50), tdesigner NVARCHAR(100), tsupervisor NVARCHAR(100), tcontractor NVARCHAR(100), tcompletionyear INT, toperatingyear INT, toverburden REAL);
+-- ttype: a "ttype" list id. Sizes in m; 0 or NULL = not given.
+CREATE TABLE TunStructureInfo (id INTEGER PRIMARY KEY, tid INT NOT NULL, ttype INT NOT NULL, name NVARCHAR(100) NOT NULL, startstation REAL, endstation REAL, length REAL, width REAL, height REAL, remarks NVARCHAR(200));
+-- tid: the tunnel the report belongs to, 0 for the section itself; reporttype: a "report_type" list id.
+CREATE TABLE ReportDoc (id INTEGER PRIMARY KEY, sectionid INT NOT NULL, tid INT NOT NULL DEFAULT 0, reporttype INT NOT NULL, title NVARCHAR(200) NOT NULL, filename NVARCHAR(200) NOT NULL, remarks NVARCHAR(200));
+-- drawingtype, structtype, figuretype: ids of the "drawingtype", "drawingstructtype", "drawingfiguretype" lists.
+CREATE TABLE BuiltDrawing (id INTEGER PRIMARY KEY, tid INT NOT NULL, drawingno NVARCHAR(50) NOT NULL, title NVARCHAR(200) NOT NULL, drawingtype INT NOT NULL, structtype INT NOT NULL, figuretype INT NOT NULL, filename NVARCHAR(200) NOT NULL, startstation REAL, endstation REAL);
+-- Type ids of one length per section ("100" top level, "120" below it, "123" below that);
+-- a method id is its type id followed by its own digits ("12304" under "123").
+CREATE TABLE MaintainType (sectionid INT NOT NULL, type_id NVARCHAR(10) NOT NULL, type_name NVARCHAR(100) NOT NULL);
+CREATE TABLE MaintainMethod (sectionid INT NOT NULL, method_id NVARCHAR(10) NOT NULL, method NVARCHAR(200) NOT NULL, unit NVARCHAR(20), unit_price REAL, figureName NVARCHAR(200), remarks NVARCHAR(200));
+CREATE TABLE PriceAnalysis (id INTEGER PRIMARY KEY, sectionid INT NOT NULL, method_id NVARCHAR(10) NOT NULL, item NVARCHAR(200) NOT NULL, unit NVARCHAR(20), quantity REAL NOT NULL, unit_price REAL NOT NULL, remarks NVARCHAR(200));
+-- phototype: a "photo_type" list id.
+CREATE TABLE TunPhoto (id INTEGER PRIMARY KEY, tid INT NOT NULL, phototype INT NOT NULL, filename NVARCHAR(200) NOT NULL, description NVARCHAR(200), photodate DATETIME);
