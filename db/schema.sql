@@ -31,3 +31,13 @@ CREATE TABLE SchemaList (listname NVARCHAR(50) NOT NULL, seriesid INT NOT NULL, 
 
 -- Lining damage records (Inspect). judge: 'A' most severe, then 'B', then 'C'. size: crack width in mm.
 CREATE TABLE TunInjure (id INTEGER PRIMARY KEY, tid INT NOT NULL, tsid INT NOT NULL, projid INT NOT NULL, sectorid INT NOT NULL, station REAL NOT NULL, injuretype NVARCHAR(50), size REAL NOT NULL DEFAULT 0, judge NVARCHAR(5) NOT NULL, imagefile NVARCHAR(200));
+
+-- Geology (TSMS_API.Geology)
+-- Rock mass rating (RMR, Bieniawski 1989) of a structure's face at a station: the six ratings sum to
+-- the RMR. supporttype: the support type built there; reportfile: the report pdf's name without
+-- ".pdf", in the tunnel's report documents folder.
+CREATE TABLE RockMassRating (id INTEGER PRIMARY KEY, tsid INT NOT NULL, station REAL NOT NULL, strength INT NOT NULL, rqd INT NOT NULL, jointspacing INT NOT NULL, jointcondition INT NOT NULL, groundwater INT NOT NULL, orientadjust INT NOT NULL DEFAULT 0, supporttype INT NOT NULL, surveydate DATETIME, reportfile NVARCHAR(200));
+-- A tunnel's reference geology map and its legend, as files under the file root.
+CREATE TABLE GeologyMap (tid INT NOT NULL, mapfile NVARCHAR(200) NOT NULL, legendfile NVARCHAR(200) NOT NULL);
+-- Geology intervals of a tunnel's structure: current (operational) and excavation stations.
+CREATE TABLE GeologyInterval (id INTEGER PRIMARY KEY, tid INT NOT NULL, tsid INT NOT NULL, nowstart REAL NOT NULL, nowend REAL NOT NULL, excstart REAL NOT NULL, excend REAL NOT NULL, geotype NVARCHAR(50), geoname NVARCHAR(100), content NVARCHAR(500), notes NVARCHAR(500));
