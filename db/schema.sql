@@ -31,3 +31,23 @@ CREATE TABLE SchemaList (listname NVARCHAR(50) NOT NULL, seriesid INT NOT NULL, 
 
 -- Lining damage records (Inspect). judge: 'A' most severe, then 'B', then 'C'. size: crack width in mm.
 CREATE TABLE TunInjure (id INTEGER PRIMARY KEY, tid INT NOT NULL, tsid INT NOT NULL, projid INT NOT NULL, sectorid INT NOT NULL, station REAL NOT NULL, injuretype NVARCHAR(50), size REAL NOT NULL DEFAULT 0, judge NVARCHAR(5) NOT NULL, imagefile NVARCHAR(200));
+
+-- Rehabilitation (TSMS_API.Rehabilitation)
+-- Repair projects of a section; folder: the project's photo folder under API.Settings.FileRoot.
+CREATE TABLE RepairProject (id INTEGER PRIMARY KEY, sectionid INT NOT NULL, name NVARCHAR(100) NOT NULL, folder NVARCHAR(200));
+-- structtype: the "structtype" schema id (1 tunnel, 2 other installation, 3 shaft); structid: the TunStructure, OtherStructure or Shaft.
+-- beforeimage, afterimage: photo file names (before and after the work) in the project's folder.
+CREATE TABLE RepairRecord (id INTEGER PRIMARY KEY, repairid INT NOT NULL, tid INT NOT NULL, structtype INT NOT NULL, structid INT NOT NULL, station REAL, injuretype NVARCHAR(50), method NVARCHAR(100), quantity REAL, workdate DATETIME, remarks NVARCHAR(200), beforeimage NVARCHAR(200), afterimage NVARCHAR(200));
+CREATE TABLE RepairOtherRecord (id INTEGER PRIMARY KEY, repairid INT NOT NULL, tid INT NOT NULL, item NVARCHAR(100), content NVARCHAR(200), quantity REAL, unit NVARCHAR(20), workdate DATETIME, remarks NVARCHAR(200));
+-- Damage causes, and the damage patterns of each: perspective view and expanded map as image bytes.
+CREATE TABLE DamageForce (id INTEGER PRIMARY KEY, name NVARCHAR(100) NOT NULL);
+CREATE TABLE DamagePattern (id INTEGER PRIMARY KEY, forceid INT NOT NULL, causes NVARCHAR(200), loadingdir NVARCHAR(100), feature NVARCHAR(200), perspectiveview BLOB, expandmap BLOB, source NVARCHAR(200), provider NVARCHAR(100));
+
+-- Shaft (TSMS_API.Shaft)
+-- Inspection records of a shaft project; imagefile: photo file name in the tunnel's photo folder.
+CREATE TABLE ShaftRecord (id INTEGER PRIMARY KEY, projid INT NOT NULL, shaftid INT NOT NULL, depth REAL, direction NVARCHAR(20), part NVARCHAR(50), injuretype NVARCHAR(50), size REAL, judge NVARCHAR(5), inspdate DATETIME, inspector NVARCHAR(50), suggestion NVARCHAR(200), remarks NVARCHAR(200), imagefile NVARCHAR(200));
+-- A tunnel's shaft reference image: file name in the tunnel's folder.
+CREATE TABLE ShaftRefImage (tid INT NOT NULL, filename NVARCHAR(200) NOT NULL);
+CREATE TABLE ShaftInfo (shaftid INT NOT NULL, depth REAL NOT NULL, diameter REAL NOT NULL, form NVARCHAR(50) NOT NULL, builtyear INT NOT NULL, purpose NVARCHAR(100) NOT NULL);
+-- Videos of a project's structure (structtype as in RepairRecord).
+CREATE TABLE Media (id INTEGER PRIMARY KEY, projid INT NOT NULL, structtype INT NOT NULL, structid INT NOT NULL, videoname NVARCHAR(200), remarks NVARCHAR(200));
