@@ -58,6 +58,7 @@ CREATE TABLE RockMassRating (id INTEGER PRIMARY KEY, tsid INT NOT NULL, station 
 CREATE TABLE GeologyMap (tid INT NOT NULL, mapfile NVARCHAR(200) NOT NULL, legendfile NVARCHAR(200) NOT NULL);
 -- Geology intervals of a tunnel's structure: current (operational) and excavation stations.
 CREATE TABLE GeologyInterval (id INTEGER PRIMARY KEY, tid INT NOT NULL, tsid INT NOT NULL, nowstart REAL NOT NULL, nowend REAL NOT NULL, excstart REAL NOT NULL, excend REAL NOT NULL, geotype NVARCHAR(50), geoname NVARCHAR(100), content NVARCHAR(500), notes NVARCHAR(500));
+
 -- Rehabilitation (TSMS_API.Rehabilitation)
 -- Repair projects of a section; folder: the project's photo folder under API.Settings.FileRoot.
 CREATE TABLE RepairProject (id INTEGER PRIMARY KEY, sectionid INT NOT NULL, name NVARCHAR(100) NOT NULL, folder NVARCHAR(200));
