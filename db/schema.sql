@@ -31,3 +31,19 @@ CREATE TABLE SchemaList (listname NVARCHAR(50) NOT NULL, seriesid INT NOT NULL, 
 
 -- Lining damage records (Inspect). judge: 'A' most severe, then 'B', then 'C'. size: crack width in mm.
 CREATE TABLE TunInjure (id INTEGER PRIMARY KEY, tid INT NOT NULL, tsid INT NOT NULL, projid INT NOT NULL, sectorid INT NOT NULL, station REAL NOT NULL, injuretype NVARCHAR(50), size REAL NOT NULL DEFAULT 0, judge NVARCHAR(5) NOT NULL, imagefile NVARCHAR(200));
+
+-- Inspection (TSMS_API.Inspect, TSMS_API.ImageInspect). Damage records are TunInjure above.
+-- NDT records of an NDT project (kind 5); ndtid: the "NDT" list entry of the method; files in the tunnel's photo folder.
+CREATE TABLE NDTInspect (id INTEGER PRIMARY KEY, projid INT NOT NULL, ndtid INT NOT NULL, station REAL NOT NULL, position NVARCHAR(50), inspectdate DATETIME, thickness REAL, strength REAL, voiddepth REAL, cover REAL, judge NVARCHAR(5), remark NVARCHAR(200), datafile NVARCHAR(200), photo1 NVARCHAR(200), photo2 NVARCHAR(200));
+-- The map and legend image of an NDT project's method.
+CREATE TABLE NDTMap (projid INT NOT NULL, ndtid INT NOT NULL, mapfile NVARCHAR(200), legendfile NVARCHAR(200));
+-- An other structure's start and end stations and reference photos (files in the tunnel's photo folder).
+CREATE TABLE OtherStructureInfo (osid INT NOT NULL, startstation REAL, endstation REAL, image1 NVARCHAR(200), image2 NVARCHAR(200));
+-- Inspection records of an other structure in a project (kind 3).
+CREATE TABLE OtherStructureInspect (id INTEGER PRIMARY KEY, projid INT NOT NULL, osid INT NOT NULL, inspectdate DATETIME, station REAL, position NVARCHAR(50), item NVARCHAR(50), injuretype NVARCHAR(50), size REAL, judge NVARCHAR(5), remark NVARCHAR(200), imagefile NVARCHAR(200));
+-- Water facility inspection records of a project (kind 6).
+CREATE TABLE WaterAuxInspect (id INTEGER PRIMARY KEY, projid INT NOT NULL, inspectdate DATETIME NOT NULL, station REAL, facility NVARCHAR(100), condition NVARCHAR(200), judge NVARCHAR(5), remark NVARCHAR(200));
+-- Image strip of a structure in a project: imgarea '1' a left image (starts a pair), '2' a right one; imgfile its path.
+CREATE TABLE InspectImage (id INTEGER PRIMARY KEY, projid INT NOT NULL, tsid INT NOT NULL, station REAL NOT NULL, imgarea NVARCHAR(5) NOT NULL, imgfile NVARCHAR(300) NOT NULL);
+-- The distance file of a project's image strip.
+CREATE TABLE InspectImageDist (projid INT NOT NULL, tsid INT NOT NULL, distfile NVARCHAR(300));

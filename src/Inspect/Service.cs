@@ -278,7 +278,7 @@ namespace TSMS_API.Web.Inspect
             List<KeyValuePair<int, string>> result1 = API.QueryService.GetProjType(tunnelId, projectId);
             if (debug) {
                 logger.DebugFormat("\n{0}: {1}(tunnelId={2}, projectId={3})",
-                new[] { "WebView3.???", "TSMS_API.Inspect.QueryService.GetProjType",
+                new[] { "WebView3.???", "TSMS_API.API.QueryService.GetProjType",
                     tunnelId.ToString(), projectId.ToString() });
             }
 
