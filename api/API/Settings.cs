@@ -14,5 +14,8 @@ namespace TSMS_API.API
 
         /// <summary>Root of the stored files (documents, drawings, photos); folders below it come from the rows.</summary>
         public string FileRoot { get; set; } = "files";
+
+        /// <summary>Address of the weather open-data service that Patrol's CheckClimateInfo downloads the feeds from.</summary>
+        public string OpenDataUrl { get; set; } = "http://opendata.cwb.gov.tw/opendataapi";
     }
 }

@@ -19,6 +19,7 @@ using TSMS_API.Web;
 
 namespace TSMS_API.Web.Patrol
 {
+    using QueryService = TSMS_API.MaintainData.QueryService;
     public partial class Service
     {
 
@@ -731,7 +732,7 @@ namespace TSMS_API.Web.Patrol
         {
             string fileName ="";
             string time = DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss");
-            string url = "http://opendata.cwb.gov.tw/opendataapi?authorizationkey=" + authorizationkey;
+            string url = API.Settings.Instance.OpenDataUrl + "?authorizationkey=" + authorizationkey;
 
 
             if (dataType == 1) // 地震
