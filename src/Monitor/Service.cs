@@ -12,10 +12,10 @@ using TSMS_API.Monitor;
 using TSMS_API.Web._Misc;
 using TSMS_API.Web._VB;
 using ApiClass = TSMS_API.Monitor.Service;
-using QueryService = TSMS_API.Monitor.QueryService;
 
 namespace TSMS_API.Web.Monitor
 {
+	using QueryService = TSMS_API.Monitor.QueryService;
 	public class Service
 	{
 		public class WebView1
@@ -421,11 +421,9 @@ namespace TSMS_API.Web.Monitor
 				}
 			}
 			Monitor3Ddata monitor3DData = QueryService.QueryMonitorData3D(tunnelId, installId, monitorId, start, end);
-			// The message names QueryMonitorReferenceImage, but the call just made is
-			// QueryMonitorData3D.
 			if (debug) logger.Debug(String.Format("\n{0}: {1}(tunnelId={2}, installId={3}, monitorId={4}, start={5}, end={6})", 
 				"WebView2.Monitor3DData",
-				"TSMS_API.Monitor.QueryService.QueryMonitorReferenceImage",
+				"TSMS_API.Monitor.QueryService.QueryMonitorData3D",
 				tunnelId, installId, monitorId, start, end));
 
 			if (logFile.Length > 0)
@@ -742,9 +740,9 @@ namespace TSMS_API.Web.Monitor
 								if (ba.Length != 0)
 								{
 									hasPhoto = "true";
-									// The output image is keyed by tunnel, monitor type and column
-									// index.
-									newRow.Photo = Util.OutputImage(ba, "Monitor_QueryWebView6", new int[] { tunnelId, monitorTypeId, i });
+									// The output image is keyed by tunnel, monitor type and the
+									// row's installation id.
+									newRow.Photo = Util.OutputImage(ba, "Monitor_QueryWebView6", new int[] { tunnelId, monitorTypeId, (int)Util.GetAttr(row, "_Install_Id") });
 								}
 								else
 								{
@@ -802,9 +800,9 @@ namespace TSMS_API.Web.Monitor
 								if (ba.Length != 0)
 								{
 									hasPhoto = "true";
-									// The image key here also includes installId, so views for
-									// different installations do not share a name.
-									newRow.Photo = Util.OutputImage(ba, "Monitor_QueryWebView6_2", new int[] { tunnelId, monitorTypeId, installId, i });
+									// The image key here also includes installId and the row's
+									// point id, so each point's photo gets its own name.
+									newRow.Photo = Util.OutputImage(ba, "Monitor_QueryWebView6_2", new int[] { tunnelId, monitorTypeId, installId, (int)Util.GetAttr(row, "_Point_Id") });
 								}
 								else
 								{
@@ -1057,7 +1055,7 @@ namespace TSMS_API.Web.Monitor
 					dates, startStation, endStation);
 				if (debug) logger.Debug(String.Format("\n{0}: {1}(tunnelId={2}, installInfoId={3}, dates={4}, startStation={5}, endStation={6})",
 					"WebView10.LevelingChart, WebView10.WarningChart, WebView10.WarningRecords",
-					"TSMS_API.Monitor.QueryService.QueryMonitorDataLeveling",
+					"TSMS_API.Monitor.ChartQueryClass.ChartLevelingQuery_Pos",
 					tunnelId, installInfoId, dates, startStation, endStation));
 				view10.LevelingChart = chartData.XYChart1;
 				view10.WarningChart = chartData.XYWarningChart;
@@ -1065,8 +1063,6 @@ namespace TSMS_API.Web.Monitor
 			}
 
 			{
-				// Position charts come from ChartLevelingQuery_Pos, but the debug line names
-				// QueryMonitorDataLeveling as the source.
 				var chartData = ChartQueryClass.ChartLevelingQuery_Date(tunnelId, installInfoId, monitorPointId,
 					dates, startStation, endStation);
 				if (debug) logger.Debug(String.Format("\n{0}: {1}(tunnelId={2}, installInfoId={3}, monitorPointId={4}, dates={5}, startStation={6}, endStation={7})",

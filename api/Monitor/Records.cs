@@ -1,0 +1,87 @@
+using System;
+using TSMS_API.API;
+
+namespace TSMS_API.Monitor
+{
+    /// <summary>A query's table (captions in Traditional Chinese, one object a row) and whether it found rows.</summary>
+    public class MonitorRecord<T>
+    {
+        public TableView<T> Master { get; set; } = new TableView<T>();
+        public bool Checked { get; set; }
+    }
+
+    /// <summary>
+    /// A row of readings or of values computed from them. For readings: _Data1 the point, _Data2 the
+    /// date as text, _Data3.._Data5 the values v1..v3 (their meaning by monitor type, see db/schema.sql),
+    /// Date and Station for the charts. Warning levels use _Data1 (name), _Data2 (value as text) and
+    /// _Data3 (value); leveling warning rows also use _Name1 and _Name2.
+    /// </summary>
+    public class Reading
+    {
+        public string _Name1, _Name2, _Data1, _Data2;
+        public float _Data3, _Data4, _Data5;
+        public DateTime Date;
+        public float Station;
+    }
+
+    public class ControlPT : MonitorRecord<Reading> { }
+
+    public class Monitor3Ddata : MonitorRecord<Reading> { }
+
+    public class MonitorCrackdata : MonitorRecord<Reading> { }
+
+    public class MonitorSingleWaterdata : MonitorRecord<Reading> { }
+
+    public class MonitorStackWaterdata : MonitorRecord<Reading> { }
+
+    public class MonitorRainFallData : MonitorRecord<MonitorRainFallData.Inner2>
+    {
+        public class Inner2 : Reading { }
+    }
+
+    public class MonitorDateRange
+    {
+        public bool @checked;
+        public DateTime MinDate, MaxDate;
+    }
+
+    public class MonitorImage
+    {
+        public string RefImg1 { get; set; }
+        public string RefImg2 { get; set; }
+    }
+
+    /// <summary>Installations: the columns of QueryService.InstallCaptions, the photo, report and coordinates.</summary>
+    public class InstallSectionInfo : MonitorRecord<InstallSectionInfo.Row>
+    {
+        public class Row
+        {
+            public int _Install_Id;
+            public string _Data1, _Data3, _Data6, _Data7, _Data8, _Data9, _Data11, _Data13, _Report;
+            public float _Data2;
+            public double _Data4, _Data5, WGSX, WGSY;
+            public DateTime _Data10;
+            public byte[] _InstructmentPhoto;
+            public float Data2 => _Data2;
+            public string Data7 => _Data7;
+            public string Data8 => _Data8;
+            public string Geostr => _Data6;
+        }
+    }
+
+    /// <summary>A monitoring point: name, station, description and photo.</summary>
+    public class PointRow
+    {
+        public int _Point_Id;
+        public string _Data1, _Data3;
+        public float _Data2;
+        public byte[] _InstructmentPhoto;
+    }
+
+    /// <summary>An instrument repair: installation, point, failure date and text, repair date (1900-01-01 when unset).</summary>
+    public class RepairRow
+    {
+        public string _Data1, _Data2, _Data3, _Data4;
+        public DateTime _Data5;
+    }
+}
