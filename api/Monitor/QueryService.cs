@@ -131,7 +131,7 @@ namespace TSMS_API.Monitor
         /// <summary>Per point: the reading of the largest vertical deformation (its date and value) and the largest horizontal one.</summary>
         public static MonitorRecord<Reading> QueryMaxCeilingDefValue(int tunnelId, int installInfoId, DateTime startDate, DateTime endDate)
         {
-            Func<IEnumerable<Reading>, Func<Reading, float>, Reading> peak = (g, v) => g.OrderByDescending(r => Math.Abs(v(r))).First();
+            static Reading peak(IEnumerable<Reading> g, Func<Reading, float> v) => g.OrderByDescending(r => Math.Abs(v(r))).First();
             var rows = Readings(tunnelId, installInfoId, 0, startDate, endDate).GroupBy(r => r._Data1).Select(g => new Reading
             {
                 _Data1 = g.Key, _Data2 = peak(g, r => r._Data3)._Data2, _Data3 = peak(g, r => r._Data3)._Data3, _Data4 = peak(g, r => r._Data4)._Data4

@@ -51,7 +51,7 @@ namespace TSMS_API.Monitor
         public string RefImg2 { get; set; }
     }
 
-    /// <summary>Installations: the columns of QueryService.InstallCaptions, the photo, report and coordinates.</summary>
+    /// <summary>Installations: the columns of QueryService.QueryMonitorInstallInfo, with photo, report and coordinates.</summary>
     public class InstallSectionInfo : MonitorRecord<InstallSectionInfo.Row>
     {
         public class Row
