@@ -6,7 +6,7 @@ namespace TSMS_API.Web._VB
 {
     /// <summary>
     /// Visual Basic's conversions, handed on to Microsoft.VisualBasic; TryParseDate is internal
-    /// there, so it is written here the same way.
+    /// there, so it is written here the way ToDate parses.
     /// </summary>
     public sealed class Conversions
     {
@@ -18,12 +18,7 @@ namespace TSMS_API.Web._VB
         public static string ToString(double Value) => VB.Conversions.ToString(Value);
         public static string ToString(DateTime Value) => VB.Conversions.ToString(Value);
 
-        public static DateTime ToDate(string Value)
-        {
-            DateTime result = default;
-            if (TryParseDate(Value, ref result)) return result;
-            throw new InvalidCastException("Conversion from string \"" + Value + "\" to type 'Date' is not valid.");
-        }
+        public static DateTime ToDate(string Value) => VB.Conversions.ToDate(Value);
 
         /// <summary>
         /// Parses in the current culture after mapping full-width digits; a date literal's
