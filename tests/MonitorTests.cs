@@ -134,6 +134,10 @@ namespace TSMS_API.Tests
             var view = MonitorService.QueryWebView3(1, 3, 5, D0, D9);
             Assert.Equal("P5|2024/01/06 10:00|0.4", Line(view.MonitorCrackData, 1));
             Assert.Equal(new[] { 0.3f, 0.4f }, view.TimeChart1.Values[0].Select(p => p.Value));
+            Sql("INSERT INTO MonitorInstall (id,tid,monitortype,name) VALUES (6,1,3,'I6');INSERT INTO MonitorPoint (id,installid,name,station) VALUES (6,6,'P5',50)");
+            Read(6, 6, 3, "01-05 12:00", 0.9);
+            var all = MonitorService.QueryWebView3(1, 3, 0, D0, D9).TimeChart1;
+            Assert.Equal(new[] { "P5:0.3 0.4", "P5:0.9" }, all.Values.Select((s, i) => all.Names[i] + ":" + string.Join(" ", s.Select(p => p.Value))));
         }
 
         private void SeedWater()
@@ -263,6 +267,11 @@ namespace TSMS_API.Tests
             Assert.Equal(new[] { 1f, 0.5f, -1.5f }, view.TimeChart2.Values[0].Select(p => p.Value));
             Assert.Equal("P11|2024/01/06 10:00|-5|-1.5", Line(view.CeilingDefMaxValuesRecords, 0));
             Assert.Equal("2024/01/06 00:00|儀器校正", Line(view.AnnotationRecords, 0));
+            Sql("INSERT INTO MonitorInstall (id,tid,monitortype,name) VALUES (12,1,10,'I12'),(13,1,2,'I13');INSERT INTO MonitorPoint (id,installid,name,station) VALUES (12,12,'P11',5),(13,13,'P13',6)");
+            Read(12, 12, 10, "01-05 10:00", -1, 2);
+            Read(13, 13, 2, "01-05 10:00", 9, 9);
+            var max = MonitorService.QueryWebView9(1, 0, 10, D0, D9, 0).CeilingDefMaxValuesRecords;
+            Assert.Equal(new[] { "P11|2024/01/05 10:00|-1|2", "P11|2024/01/06 10:00|-5|-1.5" }, max.Rows.Select((r, i) => Line(max, i)));
         }
 
         [Fact]

@@ -29,9 +29,9 @@ namespace TSMS_API.Monitor
         private static DateTimeChartView Time(IEnumerable<Reading> rows, Func<Reading, float> value, string label)
         {
             var chart = new DateTimeChartView { XAxisLabel = "日期", YAxisLabel = label };
-            foreach (var point in rows.GroupBy(r => r._Data1))
+            foreach (var point in rows.GroupBy(r => r.Point))
             {
-                chart.Names.Add(point.Key);
+                chart.Names.Add(point.First()._Data1);
                 chart.Values.Add(point.Select(r => new KeyValuePair<DateTime, float>(r.Date, value(r))).ToList());
             }
             return chart;

@@ -37,7 +37,7 @@ namespace TSMS_API.Monitor
         internal static List<Reading> Readings(int tunnelId, int installId, int monitorType, DateTime start, DateTime end, int dataStep = 0,
             int pointId = 0, DateTime[] dates = null, float fromStation = float.MinValue, float toStation = float.MaxValue) =>
             Db.Rows<Reading>("SELECT p.name AS _Data1, replace(substr(r.readdate, 1, 16), '-', '/') AS _Data2, r.v1 AS _Data3, r.v2 AS _Data4, r.v3 AS _Data5, " +
-                "r.readdate AS Date, p.station AS Station FROM (SELECT r.*, ROW_NUMBER() OVER (PARTITION BY r.pointid ORDER BY r.readdate) AS n " +
+                "r.readdate AS Date, p.station AS Station, r.pointid AS Point FROM (SELECT r.*, ROW_NUMBER() OVER (PARTITION BY r.pointid ORDER BY r.readdate) AS n " +
                 "FROM MonitorReading r JOIN MonitorInstall i ON i.id = r.installid WHERE i.tid = @tid AND (@type = 0 OR r.monitortype = @type) " +
                 "AND (@iid = 0 OR r.installid = @iid) AND (@pid = 0 OR r.pointid = @pid) AND r.readdate BETWEEN @start AND @end " +
                 "AND (@dates IS NULL OR instr(@dates, r.readdate) > 0)) r JOIN MonitorPoint p ON p.id = r.pointid " +
@@ -128,13 +128,13 @@ namespace TSMS_API.Monitor
         public static MonitorRecord<Reading> QueryMonitorDataCeilingDef(int tunnelId, int installInfoId, int monitorType, DateTime startDate, DateTime endDate, int dataStep) =>
             FillReadings(new MonitorRecord<Reading>(), Readings(tunnelId, installInfoId, monitorType, startDate, endDate, dataStep), "垂直變形(mm)", "水平變形(mm)");
 
-        /// <summary>Per point: the reading of the largest vertical deformation (its date and value) and the largest horizontal one.</summary>
+        /// <summary>Per point of the ceiling deformation readings (type 10): the reading of the largest vertical deformation (its date and value) and the largest horizontal one.</summary>
         public static MonitorRecord<Reading> QueryMaxCeilingDefValue(int tunnelId, int installInfoId, DateTime startDate, DateTime endDate)
         {
             static Reading peak(IEnumerable<Reading> g, Func<Reading, float> v) => g.OrderByDescending(r => Math.Abs(v(r))).First();
-            var rows = Readings(tunnelId, installInfoId, 0, startDate, endDate).GroupBy(r => r._Data1).Select(g => new Reading
+            var rows = Readings(tunnelId, installInfoId, 10, startDate, endDate).GroupBy(r => r.Point).Select(g => new Reading
             {
-                _Data1 = g.Key, _Data2 = peak(g, r => r._Data3)._Data2, _Data3 = peak(g, r => r._Data3)._Data3, _Data4 = peak(g, r => r._Data4)._Data4
+                _Data1 = g.First()._Data1, _Data2 = peak(g, r => r._Data3)._Data2, _Data3 = peak(g, r => r._Data3)._Data3, _Data4 = peak(g, r => r._Data4)._Data4
             }).ToList();
             return Fill(new MonitorRecord<Reading>(), rows, "點號", "最大垂直變形日期", "最大垂直變形(mm)", "最大水平變形(mm)");
         }

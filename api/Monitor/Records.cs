@@ -13,7 +13,7 @@ namespace TSMS_API.Monitor
     /// <summary>
     /// A row of readings or of values computed from them. For readings: _Data1 the point, _Data2 the
     /// date as text, _Data3.._Data5 the values v1..v3 (their meaning by monitor type, see db/schema.sql),
-    /// Date and Station for the charts. Warning levels use _Data1 (name), _Data2 (value as text) and
+    /// Point (its id), Date and Station for the charts. Warning levels use _Data1 (name), _Data2 (value as text) and
     /// _Data3 (value); leveling warning rows also use _Name1 and _Name2.
     /// </summary>
     public class Reading
@@ -22,6 +22,7 @@ namespace TSMS_API.Monitor
         public float _Data3, _Data4, _Data5;
         public DateTime Date;
         public float Station;
+        public int Point;
     }
 
     public class ControlPT : MonitorRecord<Reading> { }
