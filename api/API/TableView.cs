@@ -12,6 +12,13 @@ namespace TSMS_API.API
         public List<T> Rows { get; set; } = new List<T>();
     }
 
+    /// <summary>A query's table and whether the query found rows.</summary>
+    public class QueryRecord<T>
+    {
+        public TableView<T> Master { get; set; } = new TableView<T>();
+        public bool Checked { get; set; }
+    }
+
     public class ChartValue
     {
         public string Name { get; set; }

@@ -3,15 +3,8 @@ using TSMS_API.API;
 
 namespace TSMS_API.MaintainData
 {
-    /// <summary>A table of rows of one kind; Checked when the query found rows.</summary>
-    public class BookbaseRecord<T>
-    {
-        public TableView<T> Master { get; set; } = new TableView<T>();
-        public bool Checked { get; set; }
-    }
-
     /// <summary>Structure info of a tunnel: name, stations and sizes (0 = not given).</summary>
-    public class StructureInfoRecord : BookbaseRecord<StructureInfoRecord.Inner2>
+    public class StructureInfoRecord : QueryRecord<StructureInfoRecord.Inner2>
     {
         public class Inner2
         {
@@ -20,7 +13,7 @@ namespace TSMS_API.MaintainData
         }
     }
 
-    public class ReportDocRecord : BookbaseRecord<ReportDocRecord.Inner2>
+    public class ReportDocRecord : QueryRecord<ReportDocRecord.Inner2>
     {
         public class Inner2
         {
@@ -29,7 +22,7 @@ namespace TSMS_API.MaintainData
         }
     }
 
-    public class BuiltDrawingRecord : BookbaseRecord<BuiltDrawingRecord.Inner2>
+    public class BuiltDrawingRecord : QueryRecord<BuiltDrawingRecord.Inner2>
     {
         public class Inner2
         {
@@ -40,7 +33,7 @@ namespace TSMS_API.MaintainData
         }
     }
 
-    public class PriceAnalysisRecord : BookbaseRecord<PriceAnalysisRecord.Inner2>
+    public class PriceAnalysisRecord : QueryRecord<PriceAnalysisRecord.Inner2>
     {
         public class Inner2
         {
@@ -49,7 +42,7 @@ namespace TSMS_API.MaintainData
         }
     }
 
-    public class TunRelatedPhotoRecord : BookbaseRecord<TunRelatedPhotoRecord.Inner2>
+    public class TunRelatedPhotoRecord : QueryRecord<TunRelatedPhotoRecord.Inner2>
     {
         public class Inner2
         {
@@ -61,7 +54,7 @@ namespace TSMS_API.MaintainData
     /// <summary>Tunnel basic data (Bookbase): project info, structures, documents, drawings, maintenance methods, photos.</summary>
     public static partial class QueryService
     {
-        private static bool FillBookbaseRecord<T>(BookbaseRecord<T> record, string[] headers, string sql, params (string, object)[] args) where T : new()
+        private static bool FillBookbaseRecord<T>(QueryRecord<T> record, string[] headers, string sql, params (string, object)[] args) where T : new()
         {
             record.Master.Headers.AddRange(headers);
             record.Master.Rows = Db.Rows<T>(sql, args);

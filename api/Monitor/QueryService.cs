@@ -18,7 +18,7 @@ namespace TSMS_API.Monitor
         private static readonly int[] RainPeriod = { 16, 10, 7 };
         private static readonly string[] RainCaption = { "雨量(mm)", "日雨量(mm)", "月雨量(mm)" };
 
-        private static T Fill<T, R>(T record, List<R> rows, params string[] headers) where T : MonitorRecord<R>
+        private static T Fill<T, R>(T record, List<R> rows, params string[] headers) where T : QueryRecord<R>
         {
             record.Master.Headers.AddRange(headers);
             record.Master.Rows = rows;
@@ -27,7 +27,7 @@ namespace TSMS_API.Monitor
         }
 
         /// <summary>Fills a readings table: point and date, then the captions of the values.</summary>
-        private static T FillReadings<T>(T record, List<Reading> rows, params string[] values) where T : MonitorRecord<Reading> =>
+        private static T FillReadings<T>(T record, List<Reading> rows, params string[] values) where T : QueryRecord<Reading> =>
             Fill(record, rows, ReadingCaptions.Concat(values).ToArray());
 
         /// <summary>
@@ -103,44 +103,44 @@ namespace TSMS_API.Monitor
             FillReadings(new MonitorStackWaterdata(), Readings(tunnelId, installId, monitorId, start, end, dataStep), "流量(L/min)", "累積流量(m³)");
 
         /// <summary>The points of the tunnel's installations of a type (installId 0: all of them).</summary>
-        public static MonitorRecord<PointRow> QueryMonitorPointinfoByInstall(int tunnelId, int monitorTypeId, int installId) =>
-            Fill(new MonitorRecord<PointRow>(), Points(tunnelId, monitorTypeId, installId), "點號", "里程", "說明", "照片");
+        public static QueryRecord<PointRow> QueryMonitorPointinfoByInstall(int tunnelId, int monitorTypeId, int installId) =>
+            Fill(new QueryRecord<PointRow>(), Points(tunnelId, monitorTypeId, installId), "點號", "里程", "說明", "照片");
 
         private static List<PointRow> Points(int tunnelId, int monitorType, int installId) =>
             Db.Rows<PointRow>("SELECT p.id AS _Point_Id, p.name AS _Data1, p.station AS _Data2, p.description AS _Data3, p.photo AS _InstructmentPhoto " +
                 "FROM MonitorPoint p JOIN MonitorInstall i ON i.id = p.installid WHERE i.tid = @tid AND i.monitortype = @type AND (@iid = 0 OR p.installid = @iid) " +
                 "ORDER BY p.station, p.id", ("tid", tunnelId), ("type", monitorType), ("iid", installId));
 
-        public static MonitorRecord<RepairRow> QueryMonitorRepairInfo(int tunnelId, int monitorTypeId) =>
-            Fill(new MonitorRecord<RepairRow>(), Db.Rows<RepairRow>(
+        public static QueryRecord<RepairRow> QueryMonitorRepairInfo(int tunnelId, int monitorTypeId) =>
+            Fill(new QueryRecord<RepairRow>(), Db.Rows<RepairRow>(
                 "SELECT i.name AS _Data1, IFNULL(p.name, '') AS _Data2, replace(substr(r.faildate, 1, 10), '-', '/') AS _Data3, r.description AS _Data4, " +
                 "r.fixdate AS _Data5 FROM MonitorRepair r JOIN MonitorInstall i ON i.id = r.installid LEFT JOIN MonitorPoint p ON p.id = r.pointid " +
                 "WHERE i.tid = @tid AND i.monitortype = @type ORDER BY r.faildate, r.id", ("tid", tunnelId), ("type", monitorTypeId)),
                 "安裝名稱", "點號", "故障日期", "故障說明", "修復日期");
 
         /// <summary>The readings of the given survey dates; null when there are none.</summary>
-        public static MonitorRecord<Reading> QueryMonitorDataMicroDisp(int tunId, int installInfoId, int monitorId, DateTime[] dates)
+        public static QueryRecord<Reading> QueryMonitorDataMicroDisp(int tunId, int installInfoId, int monitorId, DateTime[] dates)
         {
             var rows = Readings(tunId, installInfoId, monitorId, DateTime.MinValue, DateTime.MaxValue, dates: dates);
-            return rows.Count == 0 ? null : FillReadings(new MonitorRecord<Reading>(), rows, "位移量(mm)", "變形量(mm)");
+            return rows.Count == 0 ? null : FillReadings(new QueryRecord<Reading>(), rows, "位移量(mm)", "變形量(mm)");
         }
 
-        public static MonitorRecord<Reading> QueryMonitorDataCeilingDef(int tunnelId, int installInfoId, int monitorType, DateTime startDate, DateTime endDate, int dataStep) =>
-            FillReadings(new MonitorRecord<Reading>(), Readings(tunnelId, installInfoId, monitorType, startDate, endDate, dataStep), "垂直變形(mm)", "水平變形(mm)");
+        public static QueryRecord<Reading> QueryMonitorDataCeilingDef(int tunnelId, int installInfoId, int monitorType, DateTime startDate, DateTime endDate, int dataStep) =>
+            FillReadings(new QueryRecord<Reading>(), Readings(tunnelId, installInfoId, monitorType, startDate, endDate, dataStep), "垂直變形(mm)", "水平變形(mm)");
 
         /// <summary>Per point of the ceiling deformation readings (type 10): the reading of the largest vertical deformation (its date and value) and the largest horizontal one.</summary>
-        public static MonitorRecord<Reading> QueryMaxCeilingDefValue(int tunnelId, int installInfoId, DateTime startDate, DateTime endDate)
+        public static QueryRecord<Reading> QueryMaxCeilingDefValue(int tunnelId, int installInfoId, DateTime startDate, DateTime endDate)
         {
             static Reading peak(IEnumerable<Reading> g, Func<Reading, float> v) => g.OrderByDescending(r => Math.Abs(v(r))).First();
             var rows = Readings(tunnelId, installInfoId, 10, startDate, endDate).GroupBy(r => r.Point).Select(g => new Reading
             {
                 _Data1 = g.First()._Data1, _Data2 = peak(g, r => r._Data3)._Data2, _Data3 = peak(g, r => r._Data3)._Data3, _Data4 = peak(g, r => r._Data4)._Data4
             }).ToList();
-            return Fill(new MonitorRecord<Reading>(), rows, "點號", "最大垂直變形日期", "最大垂直變形(mm)", "最大水平變形(mm)");
+            return Fill(new QueryRecord<Reading>(), rows, "點號", "最大垂直變形日期", "最大垂直變形(mm)", "最大水平變形(mm)");
         }
 
-        public static MonitorRecord<Reading> QueryMonitorDataLeveling(int tunnelId, int installInfoId, int monitorPointId, DateTime[] dates, float startStation, float endStation) =>
-            FillReadings(new MonitorRecord<Reading>(), Readings(tunnelId, installInfoId, 0, DateTime.MinValue, DateTime.MaxValue, 0, monitorPointId, dates, startStation, endStation),
+        public static QueryRecord<Reading> QueryMonitorDataLeveling(int tunnelId, int installInfoId, int monitorPointId, DateTime[] dates, float startStation, float endStation) =>
+            FillReadings(new QueryRecord<Reading>(), Readings(tunnelId, installInfoId, 0, DateTime.MinValue, DateTime.MaxValue, 0, monitorPointId, dates, startStation, endStation),
                 "高程(m)", "累積沉陷(mm)");
 
         /// <summary>Rainfall of one gauge summed by rainUnitIndex: 0 as read, 1 a day, 2 a month.</summary>
@@ -152,16 +152,16 @@ namespace TSMS_API.Monitor
                 ("len", RainPeriod[rainUnitIndex]), ("tid", tunnelId), ("iid", installNo), ("type", monitorType), ("start", startDate), ("end", endDate)),
                 "測站", "時間", RainCaption[rainUnitIndex]);
 
-        public static MonitorRecord<Reading> QueryMonitorDataGeoDef(int tunnelId, int installId, int monitorType, DateTime startDate, DateTime endDate) =>
-            FillReadings(new MonitorRecord<Reading>(), Readings(tunnelId, installId, monitorType, startDate, endDate), "東向位移(mm)", "北向位移(mm)", "垂直位移(mm)");
+        public static QueryRecord<Reading> QueryMonitorDataGeoDef(int tunnelId, int installId, int monitorType, DateTime startDate, DateTime endDate) =>
+            FillReadings(new QueryRecord<Reading>(), Readings(tunnelId, installId, monitorType, startDate, endDate), "東向位移(mm)", "北向位移(mm)", "垂直位移(mm)");
 
         /// <summary>The marks (points) of the tunnel's geodetic installations (monitor type 11).</summary>
-        public static MonitorRecord<PointRow> QueryMonitorGeoDefMarksInfo(int tunnelId) =>
-            Fill(new MonitorRecord<PointRow>(), Points(tunnelId, 11, 0), "點號", "里程", "說明");
+        public static QueryRecord<PointRow> QueryMonitorGeoDefMarksInfo(int tunnelId) =>
+            Fill(new QueryRecord<PointRow>(), Points(tunnelId, 11, 0), "點號", "里程", "說明");
 
         /// <summary>Repairs as chart annotations: failure date (_Data1) and text (_Data2); pointId 0 takes every point.</summary>
-        public static MonitorRecord<Reading> QueryInstrumentRepairList(int tunnelId, int monitorType, int installId, int pointId, DateTime startDate, DateTime endDate) =>
-            Fill(new MonitorRecord<Reading>(), Db.Rows<Reading>(
+        public static QueryRecord<Reading> QueryInstrumentRepairList(int tunnelId, int monitorType, int installId, int pointId, DateTime startDate, DateTime endDate) =>
+            Fill(new QueryRecord<Reading>(), Db.Rows<Reading>(
                 "SELECT replace(substr(r.faildate, 1, 16), '-', '/') AS _Data1, r.description AS _Data2 FROM MonitorRepair r JOIN MonitorInstall i ON i.id = r.installid " +
                 "WHERE i.tid = @tid AND i.monitortype = @type AND (@iid = 0 OR r.installid = @iid) AND (@pid = 0 OR r.pointid = @pid) " +
                 "AND r.faildate BETWEEN @start AND @end ORDER BY r.faildate, r.id",

@@ -3,13 +3,6 @@ using TSMS_API.API;
 
 namespace TSMS_API.Monitor
 {
-    /// <summary>A query's table (captions in Traditional Chinese, one object a row) and whether it found rows.</summary>
-    public class MonitorRecord<T>
-    {
-        public TableView<T> Master { get; set; } = new TableView<T>();
-        public bool Checked { get; set; }
-    }
-
     /// <summary>
     /// A row of readings or of values computed from them. For readings: _Data1 the point, _Data2 the
     /// date as text, _Data3.._Data5 the values v1..v3 (their meaning by monitor type, see db/schema.sql),
@@ -25,17 +18,17 @@ namespace TSMS_API.Monitor
         public int Point;
     }
 
-    public class ControlPT : MonitorRecord<Reading> { }
+    public class ControlPT : QueryRecord<Reading> { }
 
-    public class Monitor3Ddata : MonitorRecord<Reading> { }
+    public class Monitor3Ddata : QueryRecord<Reading> { }
 
-    public class MonitorCrackdata : MonitorRecord<Reading> { }
+    public class MonitorCrackdata : QueryRecord<Reading> { }
 
-    public class MonitorSingleWaterdata : MonitorRecord<Reading> { }
+    public class MonitorSingleWaterdata : QueryRecord<Reading> { }
 
-    public class MonitorStackWaterdata : MonitorRecord<Reading> { }
+    public class MonitorStackWaterdata : QueryRecord<Reading> { }
 
-    public class MonitorRainFallData : MonitorRecord<MonitorRainFallData.Inner2>
+    public class MonitorRainFallData : QueryRecord<MonitorRainFallData.Inner2>
     {
         public class Inner2 : Reading { }
     }
@@ -53,7 +46,7 @@ namespace TSMS_API.Monitor
     }
 
     /// <summary>Installations: the columns of QueryService.QueryMonitorInstallInfo, with photo, report and coordinates.</summary>
-    public class InstallSectionInfo : MonitorRecord<InstallSectionInfo.Row>
+    public class InstallSectionInfo : QueryRecord<InstallSectionInfo.Row>
     {
         public class Row
         {
