@@ -107,6 +107,9 @@ CREATE TABLE WeatherStation (id INTEGER PRIMARY KEY, code NVARCHAR(20) NOT NULL,
 CREATE TABLE ClimateInfo (id INTEGER PRIMARY KEY, time DATETIME NOT NULL, type NVARCHAR(10) NOT NULL, summary NVARCHAR(2000) NOT NULL, filename NVARCHAR(500) NOT NULL, enableInspection BIT NOT NULL, tunnelIdList NVARCHAR(1000) NOT NULL DEFAULT '', emailList NVARCHAR(4000) NOT NULL DEFAULT '');
 -- reportTime: comma-joined lead times in weeks before date at which a reminder is mailed.
 CREATE TABLE ImportantInfo (id INTEGER PRIMARY KEY, name NVARCHAR(200) NOT NULL, date DATETIME NOT NULL, finished BIT NOT NULL DEFAULT 0, summary NVARCHAR(2000) NOT NULL DEFAULT '', reportTime NVARCHAR(100) NOT NULL DEFAULT '');
+-- SQL Server turns the text 'True'/'False' written to a BIT column into 1/0; SQLite keeps the text, so this does it.
+CREATE TRIGGER ImportantInfoFinishedText AFTER UPDATE OF finished ON ImportantInfo WHEN typeof(NEW.finished) = 'text'
+BEGIN UPDATE ImportantInfo SET finished = lower(NEW.finished) = 'true' WHERE id = NEW.id; END;
 
 -- Monitoring (TSMS_API.Monitor)
 -- monitortype: the "Monitor" SchemaList id: 1 control point, 2 3D convergence, 3 crack, 4 water pressure,
@@ -121,8 +124,8 @@ CREATE TABLE MonitorRefImage (tid INT NOT NULL, monitortype INT NOT NULL, refimg
 -- 3 crack width (mm); 4 pressure (kPa); 5 water flow (L/min); 6 flow (L/min), accumulated flow (m3);
 -- 7 rainfall (mm); 8 displacement, deformation (mm); 9 height (m), accumulated settlement (mm);
 -- 10 vertical, horizontal deformation (mm); 11 east, north, up displacement (mm).
-CREATE TABLE MonitorReading (id INTEGER PRIMARY KEY, installid INT NOT NULL, pointid INT NOT NULL, monitortype INT NOT NULL, readdate DATETIME NOT NULL, v1 REAL NOT NULL DEFAULT 0, v2 REAL NOT NULL DEFAULT 0, v3 REAL NOT NULL DEFAULT 0);
+CREATE TABLE MonitorReading (id INTEGER PRIMARY KEY, installid INT NOT NULL, pointid INT NOT NULL, monitortype INT NOT NULL, readdate DATETIME NOT NULL, v1 FLOAT NOT NULL DEFAULT 0, v2 FLOAT NOT NULL DEFAULT 0, v3 FLOAT NOT NULL DEFAULT 0);
 -- Warning levels of an installation's readings (on v1; leveling on v2), compared by absolute value.
-CREATE TABLE MonitorWarning (installid INT NOT NULL, monitortype INT NOT NULL, name NVARCHAR(50) NOT NULL, value REAL NOT NULL);
+CREATE TABLE MonitorWarning (installid INT NOT NULL, monitortype INT NOT NULL, name NVARCHAR(50) NOT NULL, value FLOAT NOT NULL);
 -- Instrument repairs (chart annotations): pointid 0 for the whole installation; fixdate 1900-01-01 while unrepaired.
 CREATE TABLE MonitorRepair (id INTEGER PRIMARY KEY, installid INT NOT NULL, pointid INT NOT NULL DEFAULT 0, faildate DATETIME NOT NULL, fixdate DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00', description NVARCHAR(500));

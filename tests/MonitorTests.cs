@@ -82,19 +82,11 @@ namespace TSMS_API.Tests
         }
 
         [Fact]
-        public void SurveyDatesAreListedByInstallationAndPoint()
+        public void SurveyDatesAndPointsAreListedByInstallation()
         {
             Seed();
             Assert.Equal(new[] { new KeyValuePair<int, DateTime>(1, T("01-05 10:00")), new KeyValuePair<int, DateTime>(2, T("02-05 10:00")) }, MonitorService.GetMicroDispSurveyDate(1, 1));
-            Assert.Equal(new[] { new KeyValuePair<int, DateTime>(1, T("01-05 10:00")) }, MonitorService.GetLevelingSurveyDate(1, 1, 2));
-        }
-
-        [Fact]
-        public void PointsAndTheirStationsAreListedByInstallation()
-        {
-            Seed();
             Assert.Equal(new[] { "P1", "P2" }, MonitorService.FindMonitorPoint(1, 2, 1).Select(kv => kv.Value));
-            Assert.Equal(new[] { new KeyValuePair<int, float>(1, 10), new KeyValuePair<int, float>(2, 20) }, MonitorService.GetLevelingStation(1, 1, 0));
         }
 
         [Fact]
@@ -102,9 +94,9 @@ namespace TSMS_API.Tests
         {
             Install(1, 1, 1);
             Sql("UPDATE MonitorInstall SET wgsx = 121.5, wgsy = 25.25");
-            Read(1, 1, 1, "01-05 10:00", 2700000.5, 300000.25, 12);
+            Read(1, 1, 1, "01-05 10:00", 2700123.234, 300456.567, 12);
             var view = MonitorService.QueryWebView1(1, 1, 1, D0, D9);
-            Assert.Equal("P1|2024/01/05 10:00|2700000.5|300000.25|12", Line(view.ControlPts, 0));
+            Assert.Equal("P1|2024/01/05 10:00|2700123.234|300456.567|12", Line(view.ControlPts, 0));
             Assert.Equal(new KeyValuePair<double, double>(121.5, 25.25), Assert.Single(view.Coordinate));
         }
 
@@ -294,6 +286,17 @@ namespace TSMS_API.Tests
             Assert.Equal(new[] { "P12", "P13" }, view.DateLevelingChart2.Names);
             Assert.Equal(new[] { 0f, -5f, -10f }, view.DateLevelingChart2.Values[1].Select(p => p.Value));
             Assert.Equal("2024/01/06 00:00|水準點重設", Line(view.AnnotationRecords, 0));
+
+            // Under ALL (installation 0) the leveling queries keep to leveling readings.
+            Sql("INSERT INTO MonitorInstall (id,tid,monitortype,name) VALUES (13,1,7,'R');INSERT INTO MonitorPoint (id,installid,name,station) VALUES (15,13,'R1',125)");
+            Read(13, 15, 7, "01-05 10:00", 30, 30);
+            Read(13, 15, 7, "01-04 10:00", 5);
+            var all = MonitorService.QueryWebView10(1, 9, 0, 0, dates.Select(T).ToArray(), 115, 135);
+            Assert.Equal(new[] { "P12", "P13" }, Enumerable.Range(0, all.LevelingRecords.Rows.Count).Select(i => V(all.LevelingRecords, i, "Data1")).Distinct());
+            Assert.Single(all.WarningRecords.Rows);
+            Assert.Equal(new[] { 2, 2, 2 }, all.LevelingChart.Values.Select(v => v.Count));
+            Assert.Equal(dates.Select(T), MonitorService.GetLevelingSurveyDate(1, 0, 0).Select(kv => kv.Value));
+            Assert.Equal(new[] { 12, 13, 14 }, MonitorService.GetLevelingStation(1, 0, 0).Select(kv => kv.Key));
         }
 
         [Fact]

@@ -257,9 +257,11 @@ namespace TSMS_API.Tests
         {
             using var sink = Mail();
             ImportantInfos(DateTime.Today.AddDays(14));
+            Assert.True(new Patrol.ImportantInfoDAO().UpdateImportantInfo(3, "finished", "False"));
             Patrol.CheckImportantInfo();
-            var mail = Assert.Single(sink.Messages());
-            Assert.Equal(("a@example.com", "「防汛演練」重要記事提醒", "請備妥抽水機"), (mail.To, mail.Subject, mail.Body));
+            var mails = sink.Messages();
+            Assert.Equal(new[] { "a@example.com", "c@example.com" }, mails.Select(m => m.To));
+            Assert.Equal(("「防汛演練」重要記事提醒", "請備妥抽水機"), (mails[0].Subject, mails[0].Body));
         }
 
         [Fact]

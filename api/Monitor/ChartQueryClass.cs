@@ -26,24 +26,24 @@ namespace TSMS_API.Monitor
             public TableView<Reading> Annotation { get; set; }
         }
 
-        private static DateTimeChartView Time(IEnumerable<Reading> rows, Func<Reading, float> value, string label)
+        private static DateTimeChartView Time(IEnumerable<Reading> rows, Func<Reading, double> value, string label)
         {
             var chart = new DateTimeChartView { XAxisLabel = "日期", YAxisLabel = label };
             foreach (var point in rows.GroupBy(r => r.Point))
             {
                 chart.Names.Add(point.First()._Data1);
-                chart.Values.Add(point.Select(r => new KeyValuePair<DateTime, float>(r.Date, value(r))).ToList());
+                chart.Values.Add(point.Select(r => new KeyValuePair<DateTime, float>(r.Date, (float)value(r))).ToList());
             }
             return chart;
         }
 
-        private static XYChartView Profile(IEnumerable<Reading> rows, Func<Reading, float> value, string xLabel, string yLabel)
+        private static XYChartView Profile(IEnumerable<Reading> rows, Func<Reading, double> value, string xLabel, string yLabel)
         {
             var chart = new XYChartView { XAxisLabel = xLabel, YAxisLabel = yLabel };
             foreach (var date in rows.GroupBy(r => r._Data2).OrderBy(g => g.Key))
             {
                 chart.Names.Add(date.Key);
-                chart.Values.Add(date.Select(r => new KeyValuePair<float, float>(r.Station, value(r))).ToList());
+                chart.Values.Add(date.Select(r => new KeyValuePair<float, float>(r.Station, (float)value(r))).ToList());
             }
             return chart;
         }
@@ -54,7 +54,7 @@ namespace TSMS_API.Monitor
             foreach (var level in levels)
             {
                 chart.Names.Add(level._Data1);
-                values.Add(new List<KeyValuePair<X, float>> { new KeyValuePair<X, float>(x0, level._Data3), new KeyValuePair<X, float>(x1, level._Data3) });
+                values.Add(new List<KeyValuePair<X, float>> { new KeyValuePair<X, float>(x0, (float)level._Data3), new KeyValuePair<X, float>(x1, (float)level._Data3) });
             }
             return chart;
         }
@@ -112,7 +112,7 @@ namespace TSMS_API.Monitor
         public static Inner1 ChartMicroDefQuery(int tunId, int installInfoId, int monitorId, DateTime[] dates, int multiplier) =>
             MicroChart(tunId, installInfoId, monitorId, dates, r => r._Data4 * multiplier, "變形量(mm)");
 
-        private static Inner1 MicroChart(int tunId, int installInfoId, int monitorId, DateTime[] dates, Func<Reading, float> value, string label)
+        private static Inner1 MicroChart(int tunId, int installInfoId, int monitorId, DateTime[] dates, Func<Reading, double> value, string label)
         {
             var rows = QueryService.Readings(tunId, installInfoId, monitorId, DateTime.MinValue, DateTime.MaxValue, dates: dates);
             var levels = QueryService.Levels(tunId, installInfoId, monitorId);
@@ -137,8 +137,8 @@ namespace TSMS_API.Monitor
         /// </summary>
         public static Inner1 ChartLevelingQuery_Pos(int tunnelId, int installInfoId, DateTime[] dates, float startStation, float endStation)
         {
-            var rows = QueryService.Readings(tunnelId, installInfoId, 0, DateTime.MinValue, DateTime.MaxValue, 0, 0, dates, startStation, endStation);
-            var levels = QueryService.Levels(tunnelId, installInfoId, 0);
+            var rows = QueryService.Readings(tunnelId, installInfoId, QueryService.Leveling, DateTime.MinValue, DateTime.MaxValue, 0, 0, dates, startStation, endStation);
+            var levels = QueryService.Levels(tunnelId, installInfoId, QueryService.Leveling);
             var warning = Profile(rows, r => r._Data4, "里程(m)", "累積沉陷(mm)");
             var chart = new Inner1
             {
@@ -161,7 +161,7 @@ namespace TSMS_API.Monitor
 
         public static Inner1 ChartLevelingQuery_Date(int tunnelId, int installInfoId, int monitorPointId, DateTime[] dates, float startStation, float endStation)
         {
-            var rows = QueryService.Readings(tunnelId, installInfoId, 0, DateTime.MinValue, DateTime.MaxValue, 0, monitorPointId, dates, startStation, endStation);
+            var rows = QueryService.Readings(tunnelId, installInfoId, QueryService.Leveling, DateTime.MinValue, DateTime.MaxValue, 0, monitorPointId, dates, startStation, endStation);
             return new Inner1 { TimeChart1 = Time(rows, r => r._Data3, "高程(m)"), TimeChart2 = Time(rows, r => r._Data4, "累積沉陷(mm)") };
         }
 

@@ -14,6 +14,9 @@ namespace TSMS_API.Monitor
     {
         public class DataNotExistException : Exception { }
 
+        /// <summary>The leveling monitor type, whose readings alone the leveling queries read.</summary>
+        internal const int Leveling = 9;
+
         private static readonly string[] ReadingCaptions = { "點號", "日期" };
         private static readonly int[] RainPeriod = { 16, 10, 7 };
         private static readonly string[] RainCaption = { "雨量(mm)", "日雨量(mm)", "月雨量(mm)" };
@@ -131,7 +134,7 @@ namespace TSMS_API.Monitor
         /// <summary>Per point of the ceiling deformation readings (type 10): the reading of the largest vertical deformation (its date and value) and the largest horizontal one.</summary>
         public static QueryRecord<Reading> QueryMaxCeilingDefValue(int tunnelId, int installInfoId, DateTime startDate, DateTime endDate)
         {
-            static Reading peak(IEnumerable<Reading> g, Func<Reading, float> v) => g.OrderByDescending(r => Math.Abs(v(r))).First();
+            static Reading peak(IEnumerable<Reading> g, Func<Reading, double> v) => g.OrderByDescending(r => Math.Abs(v(r))).First();
             var rows = Readings(tunnelId, installInfoId, 10, startDate, endDate).GroupBy(r => r.Point).Select(g => new Reading
             {
                 _Data1 = g.First()._Data1, _Data2 = peak(g, r => r._Data3)._Data2, _Data3 = peak(g, r => r._Data3)._Data3, _Data4 = peak(g, r => r._Data4)._Data4
@@ -140,7 +143,7 @@ namespace TSMS_API.Monitor
         }
 
         public static QueryRecord<Reading> QueryMonitorDataLeveling(int tunnelId, int installInfoId, int monitorPointId, DateTime[] dates, float startStation, float endStation) =>
-            FillReadings(new QueryRecord<Reading>(), Readings(tunnelId, installInfoId, 0, DateTime.MinValue, DateTime.MaxValue, 0, monitorPointId, dates, startStation, endStation),
+            FillReadings(new QueryRecord<Reading>(), Readings(tunnelId, installInfoId, Leveling, DateTime.MinValue, DateTime.MaxValue, 0, monitorPointId, dates, startStation, endStation),
                 "高程(m)", "累積沉陷(mm)");
 
         /// <summary>Rainfall of one gauge summed by rainUnitIndex: 0 as read, 1 a day, 2 a month.</summary>

@@ -12,7 +12,7 @@ namespace TSMS_API.Monitor
     public class Reading
     {
         public string _Name1, _Name2, _Data1, _Data2;
-        public float _Data3, _Data4, _Data5;
+        public double _Data3, _Data4, _Data5;
         public DateTime Date;
         public float Station;
         public int Point;

@@ -21,15 +21,15 @@ namespace TSMS_API.Monitor
         public static List<KeyValuePair<int, DateTime>> GetMicroDispSurveyDate(int tunnelId, int installId) =>
             SurveyDates(tunnelId, installId, 0, 0);
 
-        /// <summary>The survey dates of an installation's point (0: any point) and monitor type (0: any type).</summary>
+        /// <summary>The survey dates of an installation's point (0: any point) and monitor type (0: leveling).</summary>
         public static List<KeyValuePair<int, DateTime>> GetLevelingSurveyDateByPoint(int tunnelId, int monitorInstallInfoId, int monitorPointId, int monitorType) =>
-            SurveyDates(tunnelId, monitorInstallInfoId, monitorPointId, monitorType);
+            SurveyDates(tunnelId, monitorInstallInfoId, monitorPointId, monitorType == 0 ? QueryService.Leveling : monitorType);
 
-        /// <summary>(point id, station) of an installation's points (point 0: all), of a monitor type (0: any type).</summary>
+        /// <summary>(point id, station) of an installation's points (point 0: all), of a monitor type (0: leveling).</summary>
         public static List<KeyValuePair<int, float>> GetLevelingStationByPoint(int tunnelId, int monitorInstallInfoId, int monitorPointId, int monitorType) =>
             Db.Table("SELECT p.id, p.station FROM MonitorPoint p JOIN MonitorInstall i ON i.id = p.installid WHERE i.tid = @tid " +
-                "AND (@iid = 0 OR p.installid = @iid) AND (@pid = 0 OR p.id = @pid) AND (@type = 0 OR i.monitortype = @type) ORDER BY p.station, p.id",
-                ("tid", tunnelId), ("iid", monitorInstallInfoId), ("pid", monitorPointId), ("type", monitorType))
+                "AND (@iid = 0 OR p.installid = @iid) AND (@pid = 0 OR p.id = @pid) AND i.monitortype = @type ORDER BY p.station, p.id",
+                ("tid", tunnelId), ("iid", monitorInstallInfoId), ("pid", monitorPointId), ("type", monitorType == 0 ? QueryService.Leveling : monitorType))
                 .Rows.Cast<DataRow>().Select(r => new KeyValuePair<int, float>((int)r[0], (float)r[1])).ToList();
 
         /// <summary>The distinct reading dates in order, numbered from 1.</summary>
