@@ -11,11 +11,8 @@ namespace TSMS_API.API
         /// <summary>The kinds of the system's own files, each with its folder (InfoFolder).</summary>
         public enum SystemBaseInfoType { MaintainMethodFigure = 101 }
 
-        public class TunnelsInfoRecord
+        public class TunnelsInfoRecord : QueryRecord<TunnelsInfoRecord.Inner2>
         {
-            public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-            public bool Checked { get; set; }
-
             public class Inner2
             {
                 public int tunid;

@@ -20,10 +20,8 @@ namespace TSMS_API.Geology
     {
         public class DataNotExistException : Exception { }
 
-        public class RMRRecord
+        public class RMRRecord : QueryRecord<RMRRecord.Inner2>
         {
-            public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-            public bool Checked { get; set; }
             /// <summary>The folder of the report pdfs: the tunnel's report documents.</summary>
             public string RMRPath { get; set; }
 
@@ -36,10 +34,8 @@ namespace TSMS_API.Geology
             }
         }
 
-        public class GeologyRecord
+        public class GeologyRecord : QueryRecord<GeologyRecord.Inner2>
         {
-            public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-            public bool Checked { get; set; }
             public string RefGeoMap { get; set; }
             public string RefGeoLegend { get; set; }
 

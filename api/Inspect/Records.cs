@@ -38,11 +38,8 @@ namespace TSMS_API.Inspect
     }
 
     /// <summary>Each sector's judgement in a project: the most severe of its damage records.</summary>
-    public class TunSectorEvaluationRecord
+    public class TunSectorEvaluationRecord : QueryRecord<TunSectorEvaluationRecord.Inner2>
     {
-        public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-        public bool Checked { get; set; }
-
         public class Inner2
         {
             public string _Data1, _Data2, _Data3, _Data4, _Data5, _Data6, _Data7;
@@ -57,11 +54,8 @@ namespace TSMS_API.Inspect
     }
 
     /// <summary>Statistics per project: Data1 the project, Data2 onward the counts.</summary>
-    public class RecordData
+    public class RecordData : QueryRecord<RecordData.Inner2>
     {
-        public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-        public bool Checked { get; set; }
-
         public class Inner2
         {
             public string _Data1, _Data2, _Data3, _Data4, _Data5;
@@ -73,11 +67,8 @@ namespace TSMS_API.Inspect
     }
 
     /// <summary>An other structure's stations (DBNull where unknown) and reference photos.</summary>
-    public class OtherStructureInfo
+    public class OtherStructureInfo : QueryRecord<OtherStructureInfo.Inner2>
     {
-        public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-        public bool Checked { get; set; }
-
         public class Inner2
         {
             public string _Data1;
@@ -102,11 +93,8 @@ namespace TSMS_API.Inspect
     }
 
     /// <summary>Water facility inspection records.</summary>
-    public class TunWaterAuxRecord
+    public class TunWaterAuxRecord : QueryRecord<TunWaterAuxRecord.Inner2>
     {
-        public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-        public bool Checked { get; set; }
-
         public class Inner2
         {
             public string _Data1, _Data2, _Data3, _Data4, _Data5, _Data6;

@@ -4,11 +4,8 @@ using TSMS_API.API;
 namespace TSMS_API.Rehabilitation
 {
     /// <summary>The repair projects of a section.</summary>
-    public class RepairProjectInfo
+    public class RepairProjectInfo : QueryRecord<RepairProjectInfo.Inner2>
     {
-        public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-        public bool Checked { get; set; }
-
         public class Inner2
         {
             public int Repairid;
@@ -18,10 +15,8 @@ namespace TSMS_API.Rehabilitation
     }
 
     /// <summary>Repair records; the before and after photos are file names in PhotoPath.</summary>
-    public class RepairRecords
+    public class RepairRecords : QueryRecord<RepairRecords.Inner2>
     {
-        public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-        public bool Checked { get; set; }
         public string PhotoPath { get; set; }
 
         public class Inner2
@@ -31,11 +26,8 @@ namespace TSMS_API.Rehabilitation
     }
 
     /// <summary>Repair works other than on a structure's damage.</summary>
-    public class RepairOtherRecords
+    public class RepairOtherRecords : QueryRecord<RepairOtherRecords.Inner2>
     {
-        public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-        public bool Checked { get; set; }
-
         public class Inner2
         {
             public string _Data1, _Data2, _Data3, _Data4, _Data5, _Data6, _Data7;
@@ -43,11 +35,8 @@ namespace TSMS_API.Rehabilitation
     }
 
     /// <summary>Damage patterns: cause, loading direction, features, two images, source and provider.</summary>
-    public class DamagePatternRecord
+    public class DamagePatternRecord : QueryRecord<DamagePatternRecord.Inner2>
     {
-        public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-        public bool Checked { get; set; }
-
         public class Inner2
         {
             public string _Data1, _Data2, _Data3, _Data4, _Data7, _Data8;

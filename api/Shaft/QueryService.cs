@@ -3,10 +3,8 @@ using TSMS_API.API;
 namespace TSMS_API.Shaft
 {
     /// <summary>A shaft project's inspection records; the photos are file names in PhotoPath.</summary>
-    public class ShaftRecords
+    public class ShaftRecords : QueryRecord<ShaftRecords.Inner2>
     {
-        public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-        public bool Checked { get; set; }
         public string PhotoPath { get; set; }
 
         public class Inner2
@@ -16,11 +14,8 @@ namespace TSMS_API.Shaft
     }
 
     /// <summary>A shaft's structure: its name, then one value per further header.</summary>
-    public class ShaftStructureInfo
+    public class ShaftStructureInfo : QueryRecord<ShaftStructureInfo.Inner2>
     {
-        public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-        public bool Checked { get; set; }
-
         public class Inner2
         {
             public string _Data1, _Data2, _Data3, _Data4, _Data5, _Data6;
@@ -28,11 +23,8 @@ namespace TSMS_API.Shaft
     }
 
     /// <summary>The videos of a project's structure.</summary>
-    public class MediaRecords
+    public class MediaRecords : QueryRecord<MediaRecords.Inner2>
     {
-        public TableView<Inner2> Master { get; set; } = new TableView<Inner2>();
-        public bool Checked { get; set; }
-
         public class Inner2
         {
             public string _Videoname, _Remarks;
