@@ -92,6 +92,8 @@ namespace TSMS_API.Tests
             Assert.Equal("側壁", Get(InspectViews.QueryWebView2(1, 1, 1, 4, 0, 1100, 1200).NDTRecord.Rows.Single(), "Data3"));
             Assert.Empty(InspectViews.QueryWebView2(1, 1, 2, 4, 0).NDTRecord.Rows);
             Assert.Throws<QueryService.DataNotExistException>(() => InspectViews.QueryWebView2(1, 1, 1, 1, 0));
+            // A comparison project with no NDT records of the tunnel leaves the comparison table null.
+            Assert.Null(InspectViews.QueryWebView2(1, 1, 1, 4, 0, 0, 0, 1).NDTRecord2);
         }
 
         [Fact]
@@ -209,8 +211,10 @@ namespace TSMS_API.Tests
             Assert.Equal("0ALL,1北上線", names(InspectViews.FindStructures(1, 1)));
             Assert.Equal("0ALL,1通風機房", names(InspectViews.FindStructures(1, 2)));
             Assert.Equal("0ALL,1豎井一", names(InspectViews.FindStructures(1, 3)));
+            Assert.Equal("0ALL", names(InspectViews.FindStructures(1, 4)));
             Assert.Equal("0ALL,2導坑", names(InspectViews.FindGalleryStructures(1, 1)));
             Assert.Equal("0ALL,1豎井一", names(InspectViews.FindGalleryStructures(1, 3)));
+            Assert.Equal("0ALL", names(InspectViews.FindGalleryStructures(1, 4)));
             Assert.Equal("1通風機房", names(InspectViews.FindOtherStructures(1)));
             Assert.Equal("1K+000 ~ 1K+300", InspectViews.GetTunStationRange(1));
         }

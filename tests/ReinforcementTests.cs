@@ -36,6 +36,8 @@ namespace TSMS_API.Tests
             Assert.Equal(new[] { P(0, "ALL"), P(1, "主坑") }, Service.FindStructures(1, 1));
             Assert.Equal(new[] { P(0, "ALL"), P(1, "變電站") }, Service.FindStructures(1, 2));
             Assert.Equal(new[] { P(0, "ALL"), P(1, "通風豎井") }, Service.FindStructures(2, 3));
+            // A type of the list with no structure lookup of its own offers only ALL.
+            Assert.Equal(new[] { P(0, "ALL") }, Service.FindStructures(1, 4));
         }
 
         [Fact]

@@ -83,9 +83,9 @@ namespace TSMS_API.Web.Inspect
 
         public static List<KeyValuePair<int, string>> FindStructures(int tunnelId, int structureTypeId)
         {
-            List<KeyValuePair<int, string>> result = null;
-            // Type 0 yields only the "ALL" entry. Types 1 to 3 choose the lining, other-structure
-            // or shaft list.
+            List<KeyValuePair<int, string>> result = new List<KeyValuePair<int, string>>();
+            // Type 0, like any type without a list of its own, yields only the "ALL" entry. Types
+            // 1 to 3 choose the lining, other-structure or shaft list.
             switch (structureTypeId)
             {
                 case 0:
@@ -196,7 +196,7 @@ namespace TSMS_API.Web.Inspect
             result.NDTRecord = f(re.Master);
 
             // A comparison table is only queried for a positive id. The default of -1 and 0 both
-            // leave NDTRecord2 null.
+            // leave NDTRecord2 null, as does a comparison project that the query does not know.
             if (comparisonProjectId > 0)
             {
                 NDTRecord re2 = TSMS_API.Inspect.QueryService.QueryNDTRecords(tunnelId, structureId, structureTypeId, comparisonProjectId, NDTId, start, end, 0);
@@ -207,7 +207,7 @@ namespace TSMS_API.Web.Inspect
                         tunnelId.ToString(), structureId.ToString(), structureTypeId.ToString(), comparisonProjectId.ToString(), NDTId.ToString(),
                         start.ToString(), end.ToString() });
                 }
-                result.NDTRecord2 = f(re2.Master);
+                if (!Information.IsNothing(re2)) result.NDTRecord2 = f(re2.Master);
             }
 
             return result;
@@ -479,7 +479,7 @@ namespace TSMS_API.Web.Inspect
 
             // Records are only converted when rows exist. Otherwise OtherStructureRecord stays
             // null.
-            if (re2.Master.Rows.Count > 0 & !Information.IsNothing(re1))
+            if (!Information.IsNothing(re2) && re2.Master.Rows.Count > 0)
             {
                 result.OtherStructureRecord = Util.ToGenericTableView<OtherStructureRecord.Inner2>(re2.Master,
                     (i, row, newRow) =>
@@ -576,7 +576,7 @@ namespace TSMS_API.Web.Inspect
 
         public static List<KeyValuePair<int, string>> FindGalleryStructures(int tunnelId, int structureTypeId)
         {
-            List<KeyValuePair<int, string>> result = null;
+            List<KeyValuePair<int, string>> result = new List<KeyValuePair<int, string>>();
             // Same structure-type choice as in FindStructures, except that type 1 lists gallery
             // structures.
             switch (structureTypeId)
@@ -623,12 +623,13 @@ namespace TSMS_API.Web.Inspect
             // Rows are read in order and grouped into pairs. A row whose imgarea is "1" starts a
             // new pair holding its file on the left and an empty right side. Every other row
             // writes its file into the right side of the most recent pair, so a later such row
-            // replaces an earlier one.
+            // replaces an earlier one; before any such pair it starts one with an empty left side.
             foreach (ImageInspect.ImageInfoRecord.Inner2 row in re.Master.Rows) {
                 if (row.imgarea == "1") {
                     string[] tuple = { row.imgfile, "" };
                     ls.Add(tuple);
                 } else {
+                    if (ls.Count == 0) ls.Add(new[] { "", "" });
                     ls[ls.Count - 1][1] = row.imgfile;
                 }
             }
@@ -652,11 +653,11 @@ namespace TSMS_API.Web.Inspect
                     } else {
                         imagePath = row.Key;
                     }
-                    // The thumbnail path splits the path on its first dot and inserts "_tn" before
-                    // the extension. For example, "C:\site\img\a.jpg" becomes
-                    // "C:\site\img\a_tn.jpg". The thumbnail is only created when that file does
-                    // not exist yet, so an existing thumbnail is never regenerated.
-                    string imageThumbPath = imagePath.Split('.')[0] + "_tn." + imagePath.Split('.')[1];
+                    // The thumbnail path inserts "_tn" before the file's extension. For example,
+                    // "C:\site\img\a.jpg" becomes "C:\site\img\a_tn.jpg". The thumbnail is only
+                    // created when that file does not exist yet, so an existing thumbnail is never
+                    // regenerated.
+                    string imageThumbPath = Path.ChangeExtension(imagePath, null) + "_tn" + Path.GetExtension(imagePath);
                     if (!File.Exists(imageThumbPath)) CreateThumb(imagePath, imageThumbPath);
                 }
                 if (!row.Value.Equals("")) {
@@ -666,7 +667,7 @@ namespace TSMS_API.Web.Inspect
                     } else {
                         imagePath = row.Value;
                     }
-                    string imageThumbPath = imagePath.Split('.')[0] + "_tn." + imagePath.Split('.')[1];
+                    string imageThumbPath = Path.ChangeExtension(imagePath, null) + "_tn" + Path.GetExtension(imagePath);
                     if (!File.Exists(imageThumbPath)) CreateThumb(imagePath, imageThumbPath);
                 }
             }
@@ -675,13 +676,13 @@ namespace TSMS_API.Web.Inspect
 
         private static void CreateThumb(string sourceFile, string targetFile)
         {
-            System.Drawing.Image image = System.Drawing.Image.FromFile(sourceFile);
+            using System.Drawing.Image image = System.Drawing.Image.FromFile(sourceFile);
             // Loads the source image at full size and writes a thumbnail a quarter as wide and a
             // quarter as high. For example, a 4000x3000 photo gives a 1000x750 thumbnail.
             // GetThumbnailImage requires an abort callback, and this one never aborts.
             int imageWidth = image.Width / 4;
             int imageHeight = image.Height / 4;
-            System.Drawing.Image thumbnail = image.GetThumbnailImage(imageWidth, imageHeight, () => false, new IntPtr(0));
+            using System.Drawing.Image thumbnail = image.GetThumbnailImage(imageWidth, imageHeight, () => false, new IntPtr(0));
             thumbnail.Save(targetFile);
         }
 
@@ -801,18 +802,18 @@ namespace TSMS_API.Web.Inspect
                 _WebView7 re = _QueryWebView7(tunnelId, structureId, projectId, startSectorId, endSectorId, debug);
 
                 // 拷貝一份到 ImageCache
-                string[] parts0 = re.Option0LeftPic.Split('.');
+                string[] parts0 = { Path.ChangeExtension(re.Option0LeftPic, null), Path.GetExtension(re.Option0LeftPic) };
                 // Each project's copy gets its loop index added before the extension, so up to
                 // three comparisons do not share one file. For example, "map.png" for index 1
                 // becomes "map_1.png". An existing copy is overwritten, and the view then points
                 // at the copy.
-                string imagePath0 = parts0[0] + "_" + Convert.ToString(i) + "." + parts0[1];
+                string imagePath0 = parts0[0] + "_" + Convert.ToString(i) + parts0[1];
                 File.Copy(re.Option0LeftPic, imagePath0, true);
                 re.Option0LeftPic = imagePath0;
 
                 // 拷貝一份到 ImageCache
-                string[] parts1 = re.Option1RightPic.Split('.');
-                string imagePath1 = parts1[0] + "_" + Convert.ToString(i) + "." + parts1[1];
+                string[] parts1 = { Path.ChangeExtension(re.Option1RightPic, null), Path.GetExtension(re.Option1RightPic) };
+                string imagePath1 = parts1[0] + "_" + Convert.ToString(i) + parts1[1];
                 File.Copy(re.Option1RightPic, imagePath1, true);
                 re.Option1RightPic = imagePath1;
 

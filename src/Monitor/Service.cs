@@ -365,7 +365,7 @@ namespace TSMS_API.Web.Monitor
 			{
 				using (System.IO.StreamWriter file = System.IO.File.AppendText(logFile))
 				{
-					file.WriteLine(String.Format("{0} - QueryWebView2 entered.", System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss")));
+					file.WriteLine(String.Format("{0} - QueryWebView2 entered.", System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss")));
 				}
 			}
 			view2 = new WebView2();
@@ -374,7 +374,7 @@ namespace TSMS_API.Web.Monitor
 			{
 				using (System.IO.StreamWriter file = System.IO.File.AppendText(logFile))
 				{
-					file.WriteLine(String.Format("{0} - TSMS_API.Monitor.QueryService.QueryMonitorReferenceImage({1}, {2})", System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss"), tunnelId.ToString(), monitorId.ToString()));
+					file.WriteLine(String.Format("{0} - TSMS_API.Monitor.QueryService.QueryMonitorReferenceImage({1}, {2})", System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), tunnelId.ToString(), monitorId.ToString()));
 				}
 			}
 			MonitorImage monitorImage = QueryService.QueryMonitorReferenceImage(tunnelId, monitorId);
@@ -387,7 +387,7 @@ namespace TSMS_API.Web.Monitor
 			{
 				using (System.IO.StreamWriter file = System.IO.File.AppendText(logFile))
 				{
-					file.WriteLine(String.Format("{0} - TSMS_API.Monitor.QueryService.QueryMonitorReferenceImage called.", System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss")));
+					file.WriteLine(String.Format("{0} - TSMS_API.Monitor.QueryService.QueryMonitorReferenceImage called.", System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss")));
 				}
 			}
 			// monitorImage is dereferenced without a null check, so the image query must return an
@@ -399,7 +399,7 @@ namespace TSMS_API.Web.Monitor
 				using (System.IO.StreamWriter file = System.IO.File.AppendText(logFile))
 				{
 					file.WriteLine(String.Format("{0} - GetInstallInfo(({1}, {2}, {3})", 
-						System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss"), tunnelId.ToString(), monitorId.ToString(), installId.ToString()));
+						System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), tunnelId.ToString(), monitorId.ToString(), installId.ToString()));
 				}
 			}
 			view2.InstallInfo = GetInstallInfo(tunnelId, monitorId, installId, true);
@@ -408,7 +408,7 @@ namespace TSMS_API.Web.Monitor
 			{
 				using (System.IO.StreamWriter file = System.IO.File.AppendText(logFile))
 				{
-					file.WriteLine(String.Format("{0} - GetInstallInfo called.", System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss")));
+					file.WriteLine(String.Format("{0} - GetInstallInfo called.", System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss")));
 				}
 			}
 			if (logFile.Length > 0)
@@ -416,7 +416,7 @@ namespace TSMS_API.Web.Monitor
 				using (System.IO.StreamWriter file = System.IO.File.AppendText(logFile))
 				{
 					file.WriteLine(String.Format("{0} - TSMS_API.Monitor.QueryService.QueryMonitorData3D(({1}, {2}, {3}, {4}, {5})", 
-						System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss"), tunnelId.ToString(), installId.ToString(), monitorId.ToString(), 
+						System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), tunnelId.ToString(), installId.ToString(), monitorId.ToString(), 
 						start.ToString(), end.ToString()));
 				}
 			}
@@ -430,7 +430,7 @@ namespace TSMS_API.Web.Monitor
 			{
 				using (System.IO.StreamWriter file = System.IO.File.AppendText(logFile))
 				{
-					file.WriteLine(String.Format("{0} - TSMS_API.Monitor.QueryService.QueryMonitorData3D called.", System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss")));
+					file.WriteLine(String.Format("{0} - TSMS_API.Monitor.QueryService.QueryMonitorData3D called.", System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss")));
 				}
 			}
 			if (!_VB.Information.IsNothing(monitor3DData) && monitor3DData.Checked)
@@ -441,7 +441,7 @@ namespace TSMS_API.Web.Monitor
 				using (System.IO.StreamWriter file = System.IO.File.AppendText(logFile))
 				{
 					file.WriteLine(String.Format("{0} - TSMS_API.Monitor.ChartQueryClass.Chart3DQuery(({1}, {2}, {3}, {4}, {5})", 
-						System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss"), tunnelId.ToString(), installId.ToString(), monitorId.ToString(), 
+						System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), tunnelId.ToString(), installId.ToString(), monitorId.ToString(), 
 						start.ToString(), end.ToString()));
 				}
 			}
@@ -455,7 +455,7 @@ namespace TSMS_API.Web.Monitor
 			{
 				using (System.IO.StreamWriter file = System.IO.File.AppendText(logFile))
 				{
-					file.WriteLine(String.Format("{0} - TSMS_API.Monitor.ChartQueryClass.Chart3DQuery called.", System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss")));
+					file.WriteLine(String.Format("{0} - TSMS_API.Monitor.ChartQueryClass.Chart3DQuery called.", System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss")));
 				}
 			}
 			view2.TimeChart1 = split3DChart.TimeChart1;
@@ -467,7 +467,7 @@ namespace TSMS_API.Web.Monitor
 			{
 				using (System.IO.StreamWriter file = System.IO.File.AppendText(logFile))
 				{
-					file.WriteLine(String.Format("{0} - QueryWebView2 called.", System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss")));
+					file.WriteLine(String.Format("{0} - QueryWebView2 called.", System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss")));
 				}
 			}
 			view2.AnnotationRecords = QueryInstrumentRepairList(tunnelId, monitorId, installId, start, end);
@@ -1004,7 +1004,8 @@ namespace TSMS_API.Web.Monitor
 		}
 
 		/// <summary>
-		/// Builds a table of string-valued expando rows that share the source headers.
+		/// Builds a table of string-valued expando rows that share the source headers. handleRow
+		/// gets each field's index, the source row and the new row, and returns 0 to skip the field.
 		/// </summary>
 		public static TableView<ExpandoObject> ToGenericTableView<T>(TableView<T> src, Func<int, object, ExpandoObject, int> handleRow)
 		{
@@ -1023,6 +1024,7 @@ namespace TSMS_API.Web.Monitor
 				for (int i = 0; i < fieldNames.Length; i++)
 				{
 					dynamic o;
+					if (handleRow(i, row, newRow) == 0) continue;
 					// Every row type passed here must declare all seven underscored fields, or
 					// GetAttr throws.
 					if ((o = GetAttr(row, "_" + fieldNames[i])) != null)

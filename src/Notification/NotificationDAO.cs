@@ -7,7 +7,7 @@ namespace TSMS_API.Web.Notification
 {
     /// <summary>
     /// Each method opens its own connection and closes it before returning. If an exception is
-    /// thrown first, the connection and reader are not closed.
+    /// thrown first, the connection and reader are still closed.
     /// </summary>
     public class NotificationDAO
     {
@@ -19,14 +19,14 @@ namespace TSMS_API.Web.Notification
         {
             List<Notification> list = new List<Notification>();
 
-            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
+            using SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("SELECT * FROM [Notification] WHERE [tunnelId]=@tunnelId AND [moduleId]=@moduleId AND [subModuleId]=@subModuleId", conn);
             cmd.Parameters.AddWithValue("moduleId", moduleId);
             cmd.Parameters.AddWithValue("subModuleId", subModuleId);
             cmd.Parameters.AddWithValue("tunnelId", tunnelId);
-            var dr = cmd.ExecuteReader();
+            using var dr = cmd.ExecuteReader();
 
             while (dr.Read())
             {
@@ -46,14 +46,14 @@ namespace TSMS_API.Web.Notification
         {
             List<Notification> list = new List<Notification>();
 
-            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
+            using SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("SELECT * FROM [Notification] WHERE [moduleId]=@moduleId AND [subModuleId]=@subModuleId AND [otherKey]=@otherKey", conn);
             cmd.Parameters.AddWithValue("moduleId", moduleId);
             cmd.Parameters.AddWithValue("subModuleId", subModuleId);
             cmd.Parameters.AddWithValue("otherKey", otherKey);
-            var dr = cmd.ExecuteReader();
+            using var dr = cmd.ExecuteReader();
 
             while (dr.Read())
             {
@@ -74,12 +74,12 @@ namespace TSMS_API.Web.Notification
         {
             string name = "";
 
-            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
+            using SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("SELECT * FROM [Notification] WHERE [id]=@id", conn);
             cmd.Parameters.AddWithValue("id", id);
-            var dr = cmd.ExecuteReader();
+            using var dr = cmd.ExecuteReader();
 
             if (dr.Read())
             {
@@ -97,7 +97,7 @@ namespace TSMS_API.Web.Notification
         /// </summary>
         public int AddNotification(Notification notification)
         {
-            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
+            using SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("insert into [Notification] (moduleId, subModuleId, email, phone, tunnelId, otherKey) OUTPUT INSERTED.ID VALUES (@moduleId, @subModuleId, @email, @phone, @tunnelId, @otherKey)", conn);
@@ -120,7 +120,7 @@ namespace TSMS_API.Web.Notification
         /// </summary>
         public bool DelNotification(int id)
         {
-            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
+            using SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("delete from [Notification] where id=@id", conn);

@@ -13,11 +13,11 @@ namespace TSMS_API.Web.Notification
         {
             NotificationSettings obj = new NotificationSettings();
 
-            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
+            using SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("SELECT * FROM [NotificationSettings]", conn);
-            var dr = cmd.ExecuteReader();
+            using var dr = cmd.ExecuteReader();
             while (dr.Read())
             {
                 string key = Convert.ToString(dr["Key"]);
@@ -57,7 +57,7 @@ namespace TSMS_API.Web.Notification
         /// </summary>
         public bool UpdateEmailSettings(string key, string value)
         {
-            SqlConnection conn = TSMS_API.Web.Database.GetConnection();
+            using SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
 
             SqlCommand cmd = new SqlCommand("UPDATE [NotificationSettings] SET [value]=@value WHERE [key]=@key", conn);

@@ -56,10 +56,10 @@ namespace TSMS_API.Web.Patrol
             public List<ClimateInfo> GetClimateInfos(List<KeyValuePair<string, object>> conditions)
             {
                 List<ClimateInfo> climateInfos = new List<ClimateInfo>();
-                var conn = Database.GetConnection();
+                using var conn = Database.GetConnection();
                 conn.Open();
                 SqlCommand command = CreateSqlCommand(conn, "ClimateInfo", conditions);
-                DbDataReader r = command.ExecuteReader();
+                using DbDataReader r = command.ExecuteReader();
                 while (r.Read())
                 {
                     List<int> tunnelIdList;
@@ -106,7 +106,7 @@ namespace TSMS_API.Web.Patrol
             /// </summary>
             public bool AddClimateInfo(DateTime time, string type, string summary, string filename, bool enableInspection, HashSet<int> tunnelIdList, HashSet<String> emailList)
             {
-                var conn = Database.GetConnection();
+                using var conn = Database.GetConnection();
                 conn.Open();
                 SqlCommand command = new SqlCommand("INSERT INTO [ClimateInfo] (time, type, summary, filename, enableInspection, tunnelIdList, emailList) VALUES (@time, @type, @summary, @filename, @enableInspection, @tunnelIdList, @emailList)", conn);
                 command.Parameters.AddWithValue("time", time);

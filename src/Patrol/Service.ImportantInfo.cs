@@ -51,11 +51,11 @@ namespace TSMS_API.Web.Patrol
             public List<ImportantInfo> GetImportantInfos(List<KeyValuePair<string, object>> conditions)
             {
                 List<ImportantInfo> importantInfos = new List<ImportantInfo>();
-                var conn = Database.GetConnection();
+                using var conn = Database.GetConnection();
                 conn.Open();
                 SqlCommand command = CreateSqlCommand(conn, "ImportantInfo", conditions);
 
-                DbDataReader r = command.ExecuteReader();
+                using DbDataReader r = command.ExecuteReader();
                 while (r.Read())
                 {
 
@@ -90,7 +90,7 @@ namespace TSMS_API.Web.Patrol
             /// </summary>
             public int AddImportantInfo(string name, DateTime date, bool finished, string summary, List<int> reportTime)
             {
-                var conn = Database.GetConnection();
+                using var conn = Database.GetConnection();
                 conn.Open();
 
                 SqlCommand command = new SqlCommand("INSERT INTO [ImportantInfo] (name, date, finished, summary, reportTime) OUTPUT INSERTED.ID VALUES ( @name, @date, @finished, @summary, @reportTime)", conn);
@@ -109,7 +109,7 @@ namespace TSMS_API.Web.Patrol
 
             public bool DelImportantInfo(int id)
             {
-                var conn = Database.GetConnection();
+                using var conn = Database.GetConnection();
                 conn.Open();
                 SqlCommand command2 = new SqlCommand("delete from [ImportantInfo] where id=@id", conn);
                 command2.Parameters.AddWithValue("id", id);
@@ -125,7 +125,7 @@ namespace TSMS_API.Web.Patrol
 
             public bool UpdateImportantInfo(int id, string field, string value)
             {
-                var conn = Database.GetConnection();
+                using var conn = Database.GetConnection();
                 conn.Open();
 
                 // Doubling "]" keeps the field name inside a single bracketed identifier; a null
@@ -148,7 +148,7 @@ namespace TSMS_API.Web.Patrol
             /// </summary>
             public bool UpdateImportantInfo(int id, string name, DateTime date, bool finished, string reportTime, string summary)
             {
-                var conn = Database.GetConnection();
+                using var conn = Database.GetConnection();
                 conn.Open();
 
                 SqlCommand command = new SqlCommand("UPDATE [ImportantInfo] SET [name]=@name, [date]=@date, [finished]=@finished,[reportTime]=@reportTime, [summary]=@summary WHERE [id]=@id", conn);

@@ -91,10 +91,10 @@ namespace TSMS_API.Web.Reinforcement
         {
             // A 0 for either id means "ALL" or "nothing chosen", so no structure list is built.
             if (structTypeId == 0 || tunnelId == 0) return new List<KeyValuePair<int, string>>();
-            List<KeyValuePair<int, string>> items = null;
+            List<KeyValuePair<int, string>> items = new List<KeyValuePair<int, string>>();
 
             // Only the tunnel, other-installation and shaft types fill items. Any other type
-            // leaves it null, and the Insert below then throws a NullReferenceException.
+            // leaves it empty, so the list offers only "ALL".
             switch (structTypeId)
             {
                 case (int)ConstService.StructTypes.Tunnel:

@@ -36,7 +36,7 @@ namespace TSMS_API.Web.Shaft
 					projectId,
 					shaftId));
 			}
-			if (!((data.Master.Rows.Count > 0) & !Information.IsNothing(data)))
+			if (!(!Information.IsNothing(data) && (data.Master.Rows.Count > 0)))
 			{
 				throw new QueryService.DataNotExistException();
 			}
@@ -51,7 +51,7 @@ namespace TSMS_API.Web.Shaft
 					tunnelId,
 					shaftId));
 			}
-			if ((query.Master.Rows.Count > 0) & !Information.IsNothing(query))
+			if (!Information.IsNothing(query) && (query.Master.Rows.Count > 0))
 			{
 				ret.Labels = new List<string>();
 				ret.Values = new List<string>();
@@ -111,7 +111,7 @@ namespace TSMS_API.Web.Shaft
 					shaftId,
 					structtype));
 			}
-			if ((multimedia.Master.Rows.Count > 0) & !Information.IsNothing(multimedia))
+			if (!Information.IsNothing(multimedia) && (multimedia.Master.Rows.Count > 0))
 			{
 				ret.MediaRecords = Util.ToGenericTableView(multimedia.Master, delegate(int i, object row, ExpandoObject newRow)
 				{
