@@ -92,7 +92,7 @@ namespace TSMS_API.Tests
             Assert.Equal("側壁", Get(InspectViews.QueryWebView2(1, 1, 1, 4, 0, 1100, 1200).NDTRecord.Rows.Single(), "Data3"));
             Assert.Empty(InspectViews.QueryWebView2(1, 1, 2, 4, 0).NDTRecord.Rows);
             Assert.Throws<QueryService.DataNotExistException>(() => InspectViews.QueryWebView2(1, 1, 1, 1, 0));
-            // A comparison project with no NDT records of the tunnel leaves the comparison table null.
+            // A comparison project that is not an NDT project of the tunnel leaves the comparison table null.
             Assert.Null(InspectViews.QueryWebView2(1, 1, 1, 4, 0, 0, 0, 1).NDTRecord2);
         }
 

@@ -83,12 +83,13 @@ namespace TSMS_API.Web.Inspect
 
         public static List<KeyValuePair<int, string>> FindStructures(int tunnelId, int structureTypeId)
         {
-            List<KeyValuePair<int, string>> result = new List<KeyValuePair<int, string>>();
+            List<KeyValuePair<int, string>> result = null;
             // Type 0, like any type without a list of its own, yields only the "ALL" entry. Types
             // 1 to 3 choose the lining, other-structure or shaft list.
             switch (structureTypeId)
             {
                 case 0:
+                default:
                     result = new List<KeyValuePair<int, string>>();
                     break;
                 case 1:
@@ -576,12 +577,13 @@ namespace TSMS_API.Web.Inspect
 
         public static List<KeyValuePair<int, string>> FindGalleryStructures(int tunnelId, int structureTypeId)
         {
-            List<KeyValuePair<int, string>> result = new List<KeyValuePair<int, string>>();
+            List<KeyValuePair<int, string>> result = null;
             // Same structure-type choice as in FindStructures, except that type 1 lists gallery
             // structures.
             switch (structureTypeId)
             {
                 case 0:
+                default:
                     result = new List<KeyValuePair<int, string>>();
                     break;
                 case 1:
