@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Rehabilitation = TSMS_API.Rehabilitation;
-using C = TSMS_API;
 using TSMS_API.Web._VB;
 
 namespace TSMS_API.Web.Pattern
@@ -37,7 +36,7 @@ namespace TSMS_API.Web.Pattern
         /// </summary>
         public static List<KeyValuePair<int, string>> FindDamageForces()
         {
-            var items = C.Rehabilitation.QueryService.FindDamageForce();
+            var items = Rehabilitation.QueryService.FindDamageForce();
             // Id 0 is the "ALL" entry and is put in front of the damage causes.
             items.Insert(0, new KeyValuePair<int,string>(0, "ALL"));
             return items;
@@ -50,7 +49,7 @@ namespace TSMS_API.Web.Pattern
         {
             var view = new WebView1();
 
-            var result = C.Rehabilitation.QueryService.QueryDamagePatternInfo(damageId);
+            var result = Rehabilitation.QueryService.QueryDamagePatternInfo(damageId);
             if (debug)
                 logger.Debug(String.Format("\n{0}: {1}(damageId={2})",
                                            "WebView1.DamagePattern", "TSMS_API.Rehabilitation.QueryService.QueryDamagePatternInfo",
@@ -74,8 +73,7 @@ namespace TSMS_API.Web.Pattern
                 // With no image bytes, the field is set to null and no output call is made.
                 if (!Information.IsNothing(row.PreViewPhotoData5))
                 {
-                    byte[] buf = row.PreViewPhotoData5;
-                    item.PerspectiveView = Util.OutputImage(buf, "Pattern_PerspectiveView", tunnelId, damageId, i);
+                    item.PerspectiveView = Util.OutputImage(row.PreViewPhotoData5, "Pattern_PerspectiveView", tunnelId, damageId, i);
                 }
                 else
                 {
@@ -84,8 +82,7 @@ namespace TSMS_API.Web.Pattern
 
                 if (!Information.IsNothing(row.ExpandMapData6))
                 {
-                    byte[] buf = row.ExpandMapData6;
-                    item.ExpandMap = Util.OutputImage(buf, "Pattern_ExpandMap", tunnelId, damageId, i);
+                    item.ExpandMap = Util.OutputImage(row.ExpandMapData6, "Pattern_ExpandMap", tunnelId, damageId, i);
                 }
                 else
                 {
