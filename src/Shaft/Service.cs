@@ -97,10 +97,10 @@ namespace TSMS_API.Web.Shaft
 				}
 				else
 				{
-					return i += 1; // continue
+					return i + 1; // continue
 				}
 			});
-			int structtype = 3;
+			int structtype = (int)ConstService.StructTypes.Shaft;
 			var multimedia = TSMS_API.Shaft.QueryService.QueryMediaRecords(projectId, shaftId, structtype, 0);
 			if (debug)
 			{
@@ -122,13 +122,13 @@ namespace TSMS_API.Web.Shaft
 					{
 						case 0:
 						{
-							string movicename = (string)Util.GetAttr(row, "_Videoname");
-							newRow2.Data1 = movicename;
-							if (!string.IsNullOrEmpty(movicename))
+							string videoName = (string)Util.GetAttr(row, "_Videoname");
+							newRow2.Data1 = videoName;
+							if (!string.IsNullOrEmpty(videoName))
 							{
 								// Video paths use PhotoPath from the shaft records query, not from
 								// the media query.
-								newRow2.File = data.PhotoPath + "\\" + movicename;
+								newRow2.File = data.PhotoPath + "\\" + videoName;
 							}
 							else
 							{
