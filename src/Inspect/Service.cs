@@ -35,26 +35,26 @@ namespace TSMS_API.Web.Inspect
         {
             WebView1 result = new WebView1();
 
-            TunInjureRecord re1 = TSMS_API.Inspect.QueryService.QueryTunInjureRecords(
+            TunInjureRecord injureRecord = TSMS_API.Inspect.QueryService.QueryTunInjureRecords(
                 tunnelId, structureId, projectId, startSectorId, endSectorId);
             if (debug) { logger.DebugFormat("\n{0}: {1}(tunnelId={2}, structureId={3}, projectId={4}, startSectorId={5}, endSectorId={6})",
                 new[] { "WebView1.TunInjureRecord", "TSMS_API.Inspect.QueryService.QueryTunInjureRecords", tunnelId.ToString(),
                     structureId.ToString(), projectId.ToString(), startSectorId.ToString(), endSectorId.ToString() }); }
 
             // A null record set is reported as invalid sector data rather than as missing data.
-            if (Information.IsNothing(re1)) { throw new QueryService.InvalidSectorData(); }
+            if (Information.IsNothing(injureRecord)) { throw new QueryService.InvalidSectorData(); }
 
-            result.TunInjureRecord = Util.ToGenericTableView<TunInjureRecord.Inner2>(re1.Master);
+            result.TunInjureRecord = Util.ToGenericTableView<TunInjureRecord.Inner2>(injureRecord.Master);
             int i = 0;
             // Table rows and Master rows are paired by position. Each Photo is the photo folder, a
             // backslash and the row's image file name, even when that name is empty.
-            foreach (TunInjureRecord.Inner2 row in re1.Master.Rows)
+            foreach (TunInjureRecord.Inner2 row in injureRecord.Master.Rows)
             {
                 dynamic newRow = result.TunInjureRecord.Rows[i++];
-                newRow.Photo = re1.PhotoPath + @"\" + row.imageFileName;
+                newRow.Photo = injureRecord.PhotoPath + @"\" + row.imageFileName;
             }
 
-            TunMapRecord re2 = TSMS_API.Inspect.QueryService.QueryInspectMapDraw(
+            TunMapRecord mapRecord = TSMS_API.Inspect.QueryService.QueryInspectMapDraw(
                 tunnelId, structureId, projectId, comparisonProjectId, startSectorId, endSectorId,
                 injureLable, 0, repairPlotMode, repairPlotMode);
             if (debug) { logger.DebugFormat("\n{0}: {1}(tunnelId={2}, structureId={3}, projectId={4}, comparisonProjectId={5}, startSectorId={6}, endSectorId={7}, injureLable={8}, 0, repairPlotMode={9}, repairPlotMode={10})",
@@ -64,10 +64,10 @@ namespace TSMS_API.Web.Inspect
 
             // The wall map decides the result: the road map is only taken when a wall map exists,
             // and otherwise both stay null.
-            if (!Information.IsNothing(re2.TunWallMap))
+            if (!Information.IsNothing(mapRecord.TunWallMap))
             {
-                result.TunWallMap = re2.TunWallMap;
-                result.TunRoadMap = re2.TunRoadMap;
+                result.TunWallMap = mapRecord.TunWallMap;
+                result.TunRoadMap = mapRecord.TunRoadMap;
             }
 
             return result;
@@ -92,13 +92,13 @@ namespace TSMS_API.Web.Inspect
                 default:
                     result = new List<KeyValuePair<int, string>>();
                     break;
-                case 1:
+                case (int)ConstService.StructTypes.Tunnel:
                     result = API.Service.FindStructuresName(tunnelId, 0);
                     break;
-                case 2:
+                case (int)ConstService.StructTypes.OtherInstallation:
                     result = TSMS_API.Inspect.Service.FindOtherStructures(tunnelId);
                     break;
-                case 3:
+                case (int)ConstService.StructTypes.Shaft:
                     result = TSMS_API.Shaft.Service.FindShafts(tunnelId);
                     break;
             }
@@ -136,7 +136,7 @@ namespace TSMS_API.Web.Inspect
             float start = 0, float end = 0, int comparisonProjectId = -1, bool debug = true)
         {
             WebView2 result = new WebView2();
-            NDTRecord re = TSMS_API.Inspect.QueryService.QueryNDTRecords(tunnelId, structureId, structureTypeId, projectId, NDTId, start, end, 0);
+            NDTRecord ndtRecord = TSMS_API.Inspect.QueryService.QueryNDTRecords(tunnelId, structureId, structureTypeId, projectId, NDTId, start, end, 0);
             if (debug)
             {
                 logger.DebugFormat("\n{0}: {1}(tunnelId={2}, structureId={3}, structureTypeId={4}, projectId={5}, NDTId={6}, start={7}, end={8}, 0)",
@@ -146,15 +146,15 @@ namespace TSMS_API.Web.Inspect
             }
             // A null result throws DataNotExistException. An empty record set still goes through
             // and gives empty tables.
-            if (Information.IsNothing(re)) { throw new QueryService.DataNotExistException(); }
+            if (Information.IsNothing(ndtRecord)) { throw new QueryService.DataNotExistException(); }
 
             // The map and legend stay null when the query gives no file name.
-            if (!string.IsNullOrEmpty(re.NDTMapName)) result.NDTMap = re.NDTMapName;
-            if (!string.IsNullOrEmpty(re.NDTLegendName)) result.NDTLegend = re.NDTLegendName;
+            if (!string.IsNullOrEmpty(ndtRecord.NDTMapName)) result.NDTMap = ndtRecord.NDTMapName;
+            if (!string.IsNullOrEmpty(ndtRecord.NDTLegendName)) result.NDTLegend = ndtRecord.NDTLegendName;
 
             // The same conversion is used for the main and the comparison project records, so both
             // tables have the same photo columns.
-            Func<API.TableView<NDTRecord.Inner2>, API.TableView<ExpandoObject>> f =
+            Func<API.TableView<NDTRecord.Inner2>, API.TableView<ExpandoObject>> toTable =
                 delegate (API.TableView<NDTRecord.Inner2> master) {
                     return Util.ToGenericTableView<NDTRecord.Inner2>(master, (int i, object row, ExpandoObject newRow) => {
                         dynamic tmpRow = newRow;
@@ -167,7 +167,7 @@ namespace TSMS_API.Web.Inspect
                             case 10:
                                 string filename = (string)Util.GetAttr<object>(row, "_Data11");
                                 if (!String.IsNullOrEmpty(filename)) {
-                                    tmpRow.File = re.PhotoPath + @"\" + filename;
+                                    tmpRow.File = ndtRecord.PhotoPath + @"\" + filename;
                                 } else {
                                     tmpRow.File = "";
                                 }
@@ -175,7 +175,7 @@ namespace TSMS_API.Web.Inspect
                             case 11:
                                 string filename1 = (string)Util.GetAttr<object>(row, "_Data12");
                                 if (!String.IsNullOrEmpty(filename1)) {
-                                    tmpRow.Photo1 = re.PhotoPath + @"\" + filename1;
+                                    tmpRow.Photo1 = ndtRecord.PhotoPath + @"\" + filename1;
                                 } else {
                                     tmpRow.Photo1 = "";
                                 }
@@ -183,7 +183,7 @@ namespace TSMS_API.Web.Inspect
                             case 12:
                                 string filename2 = (string)Util.GetAttr<object>(row, "_Data13");
                                 if (!String.IsNullOrEmpty(filename2)) {
-                                    tmpRow.Photo2 = re.PhotoPath + @"\" + filename2;
+                                    tmpRow.Photo2 = ndtRecord.PhotoPath + @"\" + filename2;
                                 } else {
                                     tmpRow.Photo2 = "";
                                 }
@@ -194,13 +194,13 @@ namespace TSMS_API.Web.Inspect
                 };
             
 
-            result.NDTRecord = f(re.Master);
+            result.NDTRecord = toTable(ndtRecord.Master);
 
             // A comparison table is only queried for a positive id. The default of -1 and 0 both
             // leave NDTRecord2 null, as does a comparison project that the query does not know.
             if (comparisonProjectId > 0)
             {
-                NDTRecord re2 = TSMS_API.Inspect.QueryService.QueryNDTRecords(tunnelId, structureId, structureTypeId, comparisonProjectId, NDTId, start, end, 0);
+                NDTRecord comparisonRecord = TSMS_API.Inspect.QueryService.QueryNDTRecords(tunnelId, structureId, structureTypeId, comparisonProjectId, NDTId, start, end, 0);
                 if (debug)
                 {
                     logger.DebugFormat("\n{0}: {1}(tunnelId={2}, structureId={3}, structureTypeId={4}, comparisonProjectId={5}, NDTId={6}, start={7}, end={8}, 0)",
@@ -208,7 +208,7 @@ namespace TSMS_API.Web.Inspect
                         tunnelId.ToString(), structureId.ToString(), structureTypeId.ToString(), comparisonProjectId.ToString(), NDTId.ToString(),
                         start.ToString(), end.ToString() });
                 }
-                if (!Information.IsNothing(re2)) result.NDTRecord2 = f(re2.Master);
+                if (!Information.IsNothing(comparisonRecord)) result.NDTRecord2 = toTable(comparisonRecord.Master);
             }
 
             return result;
@@ -233,7 +233,7 @@ namespace TSMS_API.Web.Inspect
         {
             WebView3 result = new WebView3();
 
-            TunSectorEvaluationRecord re1 = TSMS_API.Inspect.QueryService.QueryTunSectorEvaluationData(
+            TunSectorEvaluationRecord evaluation = TSMS_API.Inspect.QueryService.QueryTunSectorEvaluationData(
             structureId, projectId, startSectorId, endSectorId, comparisonProjectId);
             if (debug) {
                 logger.DebugFormat("\n{0}: {1}(structureId={2}, projectId={3}, startSectorId={4}, endSectorId={5}, comparisonProjectId={6})",
@@ -243,9 +243,9 @@ namespace TSMS_API.Web.Inspect
 
             // A missing, unchecked or empty evaluation stops the whole view with
             // DataNotExistException, before any chart or statistics are queried.
-            if (Information.IsNothing(re1) || !re1.Checked || re1.Master.Rows.Count == 0) { throw new QueryService.DataNotExistException(); }
+            if (Information.IsNothing(evaluation) || !evaluation.Checked || evaluation.Master.Rows.Count == 0) { throw new QueryService.DataNotExistException(); }
 
-            result.TunSectorEvaluationRecord = Util.ToGenericTableView<TunSectorEvaluationRecord.Inner2>(re1.Master, (i, row, newRow) =>
+            result.TunSectorEvaluationRecord = Util.ToGenericTableView<TunSectorEvaluationRecord.Inner2>(evaluation.Master, (i, row, newRow) =>
             {
                 dynamic tmpRow = newRow;
                 // Columns 4 and 5 are taken from the _sectorid and _Injurejudge fields instead of
@@ -264,35 +264,35 @@ namespace TSMS_API.Web.Inspect
             });
 
 
-            InnerChart re2 = TSMS_API.Inspect.QueryService.QueryTunInjurePercentCal(tunnelId, structureId, projectId, startSectorId, endSectorId);
+            InnerChart percentChart = TSMS_API.Inspect.QueryService.QueryTunInjurePercentCal(tunnelId, structureId, projectId, startSectorId, endSectorId);
             if (debug) {
                 logger.DebugFormat("\n{0}: {1}(tunnelId={2}, structureId={3}, projectId={4}, startSectorId={5}, endSectorId={6})",
                 new[] { "WebView3.TunInjurePercentCalChart", "TSMS_API.Inspect.QueryService.QueryTunInjurePercentCal",
                     tunnelId.ToString(), structureId.ToString(), projectId.ToString(), startSectorId.ToString(), endSectorId.ToString() });
             }
 
-            if (Information.IsNothing(re2)) { throw new QueryService.DataNotExistException(); }
+            if (Information.IsNothing(percentChart)) { throw new QueryService.DataNotExistException(); }
 
-            result.TunInjurePercentCalChart = re2.Chart1;
+            result.TunInjurePercentCalChart = percentChart.Chart1;
 
-            int flag = 0;
-            List<KeyValuePair<int, string>> result1 = API.QueryService.GetProjType(tunnelId, projectId);
+            int projectType = 0;
+            List<KeyValuePair<int, string>> projectTypes = API.QueryService.GetProjType(tunnelId, projectId);
             if (debug) {
                 logger.DebugFormat("\n{0}: {1}(tunnelId={2}, projectId={3})",
                 new[] { "WebView3.???", "TSMS_API.API.QueryService.GetProjType",
                     tunnelId.ToString(), projectId.ToString() });
             }
 
-            if (!Information.IsNothing(result1))
+            if (!Information.IsNothing(projectTypes))
             {
                 // Only the key of the last entry survives. It chooses which layout the yearly
                 // judgement statistics get below.
-                foreach (KeyValuePair<int, string> kv in result1) flag = kv.Key;
+                foreach (KeyValuePair<int, string> kv in projectTypes) projectType = kv.Key;
             }
 
 
             //'判定歷年統計
-            RecordData re4 = TSMS_API.Inspect.QueryService.QueryTunSectorInjureJudgeCal(
+            RecordData judgeStatistics = TSMS_API.Inspect.QueryService.QueryTunSectorInjureJudgeCal(
                 tunnelId, structureId, projectId, startSectorId, endSectorId);
             if (debug) {
                 logger.DebugFormat("\n{0}: {1}(tunnelId={2}, structureId={3}, projectId={4}, startSectorId={5}, endSectorId={6})",
@@ -300,21 +300,21 @@ namespace TSMS_API.Web.Inspect
                     tunnelId.ToString(), structureId.ToString(), projectId.ToString(), startSectorId.ToString(), endSectorId.ToString() });
             }
 
-            if (!Information.IsNothing(re4))
+            if (!Information.IsNothing(judgeStatistics))
             {
-                if (re4.Master.Rows.Count > 0 & !Information.IsNothing(re4))
+                if (judgeStatistics.Master.Rows.Count > 0 & !Information.IsNothing(judgeStatistics))
                 {
                     // Project types 1 and 2 get both the table and a chart with one group per row.
-                    // Types 3 to 5 get only the table. Any other flag, including 0 when no type
+                    // Types 3 to 5 get only the table. Any other project type, including 0 when no type
                     // was found, leaves RecordData and RecordDataChart null.
-                    switch (flag)
+                    switch (projectType)
                     {
                         case 1:
                         case 2:
                             
-                            result.RecordData = Util.ToGenericTableView<RecordData.Inner2>(re4.Master);
+                            result.RecordData = Util.ToGenericTableView<RecordData.Inner2>(judgeStatistics.Master);
                             result.RecordDataChart = new API.ChartView();
-                            foreach (RecordData.Inner2 row in re4.Master.Rows)
+                            foreach (RecordData.Inner2 row in judgeStatistics.Master.Rows)
                             {
                                 List<API.ChartValue> m = new List<API.ChartValue>();
                                 // Data2 to Data4 must hold integer text, or int.Parse throws. Each
@@ -323,14 +323,14 @@ namespace TSMS_API.Web.Inspect
                                 m.Add(new API.ChartValue(row.Data1, int.Parse(row.Data3)));
                                 m.Add(new API.ChartValue(row.Data1, int.Parse(row.Data4)));
                                 result.RecordDataChart.Values.Add(m);
-                                ((API.AbstractChartView)result.RecordDataChart).Names.Add(row.Data1);
+                                result.RecordDataChart.Names.Add(row.Data1);
                             }
                             break;
                         case 3:
                         case 4:
                         case 5:
 
-                            result.RecordData = Util.ToGenericTableView<RecordData.Inner2>(re4.Master);
+                            result.RecordData = Util.ToGenericTableView<RecordData.Inner2>(judgeStatistics.Master);
                             break;
                     }
                 }
@@ -338,7 +338,7 @@ namespace TSMS_API.Web.Inspect
 
 
             //'裂縫寬度歷年統計
-            RecordData re3 = TSMS_API.Inspect.QueryService.QueryTunInjureSizeCal(tunnelId, structureId, projectId, startSectorId, endSectorId);
+            RecordData sizeStatistics = TSMS_API.Inspect.QueryService.QueryTunInjureSizeCal(tunnelId, structureId, projectId, startSectorId, endSectorId);
             if (debug) {
                 logger.DebugFormat("\n{0}: {1}(tunnelId={2}, structureId={3}, projectId={4}, startSectorId={5}, endSectorId={6})",
                 new[] { "WebView3.RecordData2", "TSMS_API.Inspect.QueryService.QueryTunInjureSizeCal",
@@ -346,13 +346,13 @@ namespace TSMS_API.Web.Inspect
             }
 
 
-            if (!Information.IsNothing(re3))
+            if (!Information.IsNothing(sizeStatistics))
             {
-                if (re3.Master.Rows.Count > 0 & !Information.IsNothing(re3))
+                if (sizeStatistics.Master.Rows.Count > 0 & !Information.IsNothing(sizeStatistics))
                 {
                     // Every row gets its own empty chart first. The loop below fills each row's
                     // chart with that row's values.
-                    result.RecordData2 = Util.ToGenericTableView<RecordData.Inner2>(re3.Master, (i, row, newRow) =>
+                    result.RecordData2 = Util.ToGenericTableView<RecordData.Inner2>(sizeStatistics.Master, (i, row, newRow) =>
                     {
                         dynamic tmpRow = newRow;
                         tmpRow.Chart = new API.ChartView();
@@ -360,7 +360,7 @@ namespace TSMS_API.Web.Inspect
                     });
                     
                     int rows_index = 0;
-                    foreach (RecordData.Inner2 row in re3.Master.Rows)
+                    foreach (RecordData.Inner2 row in sizeStatistics.Master.Rows)
                     {
 
                         List<API.ChartValue> m = new List<API.ChartValue>();
@@ -416,17 +416,17 @@ namespace TSMS_API.Web.Inspect
         public static WebView4 QueryWebView4(int tunnelId, int otherStructureId, int projectId, bool debug = true)
         {
             WebView4 result = new WebView4();
-            OtherStructureInfo re1 = TSMS_API.Inspect.QueryService.QueryOtherStructures(tunnelId, otherStructureId);
+            OtherStructureInfo structureInfo = TSMS_API.Inspect.QueryService.QueryOtherStructures(tunnelId, otherStructureId);
             if (debug) { logger.DebugFormat("\n{0}: {1}(tunnelId={2}, otherStructureId={3})",
                 new[] { "WebView4.Sta1, WebView4.Sta2, WebView4.RefPhoto1, WebView4.RefPhoto2",
                     "TSMS_API.Inspect.QueryService.QueryOtherStructures",
                     tunnelId.ToString(), otherStructureId.ToString() }); }
 
-            if (!Information.IsNothing(re1) && re1.Checked)
+            if (!Information.IsNothing(structureInfo) && structureInfo.Checked)
             {
                 // Sta1, Sta2 and the reference photos are overwritten on each row, so the last row
                 // decides them.
-                foreach (OtherStructureInfo.Inner2 row in re1.Master.Rows)
+                foreach (OtherStructureInfo.Inner2 row in structureInfo.Master.Rows)
                 {
                     float station;
                     string str;
@@ -473,16 +473,16 @@ namespace TSMS_API.Web.Inspect
                 }
             }
 
-            OtherStructureRecord re2 = TSMS_API.Inspect.QueryService.QueryOtherStructureRecords(projectId, otherStructureId, 0);
+            OtherStructureRecord structureRecords = TSMS_API.Inspect.QueryService.QueryOtherStructureRecords(projectId, otherStructureId, 0);
             if (debug) { logger.DebugFormat("\n{0}: {1}(projectId={2}, otherStructureId={3})",
                 new[] { "WebView4.OtherStructureRecord", "TSMS_API.Inspect.QueryService.QueryOtherStructureRecords",
                     projectId.ToString(), otherStructureId.ToString() }); }
 
             // Records are only converted when rows exist. Otherwise OtherStructureRecord stays
             // null.
-            if (!Information.IsNothing(re2) && re2.Master.Rows.Count > 0)
+            if (!Information.IsNothing(structureRecords) && structureRecords.Master.Rows.Count > 0)
             {
-                result.OtherStructureRecord = Util.ToGenericTableView<OtherStructureRecord.Inner2>(re2.Master,
+                result.OtherStructureRecord = Util.ToGenericTableView<OtherStructureRecord.Inner2>(structureRecords.Master,
                     (i, row, newRow) =>
                     {
                         // Column 8 becomes Photo, the photo folder joined with the _image name. An
@@ -492,7 +492,7 @@ namespace TSMS_API.Web.Inspect
                             dynamic tmpRow = newRow;
                             string filename = (string)Util.GetAttr<object>(row, "_image");
                             if (!String.IsNullOrEmpty(filename)) {
-                                tmpRow.Photo = re2.PhotoPath + @"\" + filename;
+                                tmpRow.Photo = structureRecords.PhotoPath + @"\" + filename;
                             } else {
                                 tmpRow.Photo = null;
                             }
@@ -529,36 +529,36 @@ namespace TSMS_API.Web.Inspect
         {
             WebView5 result = new WebView5();
 
-            TunInjureRecord re1 = TSMS_API.Inspect.QueryService.QueryGalleryInsRecords(tunnelId, structureId, projectId, startSectorId, endSectorId);
+            TunInjureRecord injureRecord = TSMS_API.Inspect.QueryService.QueryGalleryInsRecords(tunnelId, structureId, projectId, startSectorId, endSectorId);
             if (debug) { logger.DebugFormat("\n{0}: {1}(tunnelId={2}, structureId={3}, projectId={4}, startSectorId={5}, endSectorId={6})",
                 new[] { "WebView5.TunInjureRecord", "TSMS_API.Inspect.QueryService.QueryGalleryInsRecords", tunnelId.ToString(),
                     structureId.ToString(), projectId.ToString(), startSectorId.ToString(), endSectorId.ToString() }); }
 
-            if (Information.IsNothing(re1)) { throw new QueryService.InvalidSectorData(); }
+            if (Information.IsNothing(injureRecord)) { throw new QueryService.InvalidSectorData(); }
 
             // Same pairing as in QueryWebView1: Photo is the folder joined with the row's image
             // file name, matched by row position.
-            result.TunInjureRecord = Util.ToGenericTableView<TunInjureRecord.Inner2>(re1.Master);
+            result.TunInjureRecord = Util.ToGenericTableView<TunInjureRecord.Inner2>(injureRecord.Master);
             int i = 0;
-            foreach (TunInjureRecord.Inner2 row in re1.Master.Rows)
+            foreach (TunInjureRecord.Inner2 row in injureRecord.Master.Rows)
             {
                 dynamic newRow = result.TunInjureRecord.Rows[i++];
-                newRow.Photo = re1.PhotoPath + @"\" + row.imageFileName;
+                newRow.Photo = injureRecord.PhotoPath + @"\" + row.imageFileName;
             }
 
             // Unlike QueryWebView1, the compare plot flag here is passed on its own instead of
             // reusing the repair flag.
-            TunMapRecord re2 = TSMS_API.Inspect.QueryService.QueryGalleryMapDraw(tunnelId, structureId, projectId, comparisonProjectId, startSectorId,
+            TunMapRecord mapRecord = TSMS_API.Inspect.QueryService.QueryGalleryMapDraw(tunnelId, structureId, projectId, comparisonProjectId, startSectorId,
                 endSectorId, injureLable, 0, repairPlotMode, comparePlotMode);
             if (debug) { logger.DebugFormat("\n{0}: {1}(tunnelId={2}, structureId={3}, projectId={4}, comparisonProjectId={5}, startSectorId={6}, endSectorId={7}, injureLable={8}, 0, repairPlotMode={9}, comparePlotMode={10})",
                 new[] { "WebView5.TunWallMap, WebView5.TunRoadMap", "TSMS_API.Inspect.QueryService.QueryGalleryMapDraw",
                     tunnelId.ToString(), structureId.ToString(), projectId.ToString(), comparisonProjectId.ToString(),
                     startSectorId.ToString(), endSectorId.ToString(), injureLable.ToString(), repairPlotMode.ToString(), comparePlotMode.ToString() }); }
 
-            if (!Information.IsNothing(re2.TunWallMap))
+            if (!Information.IsNothing(mapRecord.TunWallMap))
             {
-                result.TunWallMap = re2.TunWallMap;
-                result.TunRoadMap = re2.TunRoadMap;
+                result.TunWallMap = mapRecord.TunWallMap;
+                result.TunRoadMap = mapRecord.TunRoadMap;
             }
             
             return result;
@@ -586,13 +586,13 @@ namespace TSMS_API.Web.Inspect
                 default:
                     result = new List<KeyValuePair<int, string>>();
                     break;
-                case 1:
+                case (int)ConstService.StructTypes.Tunnel:
                     result = API.Service.FindGalleryStructName(tunnelId, 0);
                     break;
-                case 2:
+                case (int)ConstService.StructTypes.OtherInstallation:
                     result = TSMS_API.Inspect.Service.FindOtherStructures(tunnelId);
                     break;
-                case 3:
+                case (int)ConstService.StructTypes.Shaft:
                     result = TSMS_API.Shaft.Service.FindShafts(tunnelId);
                     break;
             }
@@ -613,33 +613,33 @@ namespace TSMS_API.Web.Inspect
         public static WebView6 QueryWebView6(int tsId, int projectId, float startStation, float endStation, bool debug = true)
         {
             WebView6 result = new WebView6();
-            ImageInspect.ImageInfoRecord re = ImageInspect.QueryService.QueryImageInfoRange(tsId, projectId, startStation, endStation, 0);
+            ImageInspect.ImageInfoRecord imageInfo = ImageInspect.QueryService.QueryImageInfoRange(tsId, projectId, startStation, endStation, 0);
             if (debug) { logger.DebugFormat("\n{0}: {1}(tsId={2}, projectId={3}, startStation={4}, endStation={5}, 0)",
                 new[] { "WebView6.ImageInfoRecord, WebView6.DistFile", "TSMS_API.ImageInspect.QueryService.QueryImageInfoRange",
                     tsId.ToString(), projectId.ToString(), startStation.ToString(), endStation.ToString() }); }
 
-            if (Information.IsNothing(re)) { throw new QueryService.DataNotExistException(); }
-            API.TableView<KeyValuePair<string, string>> tmp = new API.TableView<KeyValuePair<string, string>>();
-            result.DistFile = re.DistFile;
-            List<string[]> ls = new List<string[]>();
+            if (Information.IsNothing(imageInfo)) { throw new QueryService.DataNotExistException(); }
+            API.TableView<KeyValuePair<string, string>> table = new API.TableView<KeyValuePair<string, string>>();
+            result.DistFile = imageInfo.DistFile;
+            List<string[]> pairs = new List<string[]>();
             // Rows are read in order and grouped into pairs. A row whose imgarea is "1" starts a
             // new pair holding its file on the left and an empty right side. Every other row
             // writes its file into the right side of the most recent pair, so a later such row
             // replaces an earlier one; before any such pair it starts one with an empty left side.
-            foreach (ImageInspect.ImageInfoRecord.Inner2 row in re.Master.Rows) {
+            foreach (ImageInspect.ImageInfoRecord.Inner2 row in imageInfo.Master.Rows) {
                 if (row.imgarea == "1") {
                     string[] tuple = { row.imgfile, "" };
-                    ls.Add(tuple);
+                    pairs.Add(tuple);
                 } else {
-                    if (ls.Count == 0) ls.Add(new[] { "", "" });
-                    ls[ls.Count - 1][1] = row.imgfile;
+                    if (pairs.Count == 0) pairs.Add(new[] { "", "" });
+                    pairs[pairs.Count - 1][1] = row.imgfile;
                 }
             }
-            foreach (string[] tuple in ls) {
-                tmp.Rows.Add(new KeyValuePair<string, string>(tuple[0], tuple[1]));
+            foreach (string[] tuple in pairs) {
+                table.Rows.Add(new KeyValuePair<string, string>(tuple[0], tuple[1]));
             }
 
-            result.ImageInfoRecord = tmp;
+            result.ImageInfoRecord = table;
 
             string webRoot = AppDomain.CurrentDomain.BaseDirectory;
 
@@ -730,55 +730,55 @@ namespace TSMS_API.Web.Inspect
             int comparisonProjectId = 0;
             _WebView7 result = new _WebView7();
 
-            TunMapRecord re1 = TSMS_API.Inspect.QueryService.QueryInspectMapDraw(
+            TunMapRecord inspectMap = TSMS_API.Inspect.QueryService.QueryInspectMapDraw(
                 tunnelId, structureId, projectId, comparisonProjectId, startSectorId, endSectorId,
                 false, 0, false, false);
-            result.Option0RightPic = re1.TunRoadMap;
-            result.Option0LeftPic = re1.TunWallMap;
+            result.Option0RightPic = inspectMap.TunRoadMap;
+            result.Option0LeftPic = inspectMap.TunWallMap;
 
-            TunMapRecord re2 = TSMS_API.TunStatistic.QueryService.QueryTunLinerHealthMap(
+            TunMapRecord healthMap = TSMS_API.TunStatistic.QueryService.QueryTunLinerHealthMap(
                 tunnelId, structureId, projectId, startSectorId, endSectorId, 100, false);
-            result.Option1RightPic = re2.TunWallMap;
-            result.Option1LeftPic = re2.SideBar;
+            result.Option1RightPic = healthMap.TunWallMap;
+            result.Option1LeftPic = healthMap.SideBar;
 
-            RecordData re3 = TSMS_API.Inspect.QueryService.QueryTunSectorInjureJudgeCal(
+            RecordData judgeStatistics = TSMS_API.Inspect.QueryService.QueryTunSectorInjureJudgeCal(
                 tunnelId, structureId, projectId, startSectorId, endSectorId);
             if (debug) { logger.DebugFormat("\n{0}: {1}(tunnelId={2}, structureId={3}, projectId={4}, startSectorId={5}, endSectorId={6})",
                 new[] { "_WebView7.Option2Records", "TSMS_API.Inspect.QueryService.QueryTunSectorInjureJudgeCal", tunnelId.ToString(),
                     structureId.ToString(), projectId.ToString(), startSectorId.ToString(), endSectorId.ToString() }); }
 
-            if (!Information.IsNothing(re3) && re3.Checked)
+            if (!Information.IsNothing(judgeStatistics) && judgeStatistics.Checked)
             {
-                result.Option2Records = Util.ToGenericTableView<RecordData.Inner2>(re3.Master);
+                result.Option2Records = Util.ToGenericTableView<RecordData.Inner2>(judgeStatistics.Master);
             }
 
-            TunSectorEvaluationRecord re4 = TSMS_API.Inspect.QueryService.QueryTunSectorEvaluationData(
+            TunSectorEvaluationRecord evaluation = TSMS_API.Inspect.QueryService.QueryTunSectorEvaluationData(
                 structureId, projectId, startSectorId, endSectorId, comparisonProjectId);
             if (debug) { logger.DebugFormat("\n{0}: {1}(structureId={2}, projectId={3}, startSectorId={4}, endSectorId={5}, comparisonProjectId={6})",
                 new[] { "_WebView7.Option3Records", "TSMS_API.Inspect.QueryService.QueryTunSectorEvaluationData", structureId.ToString(),
                     projectId.ToString(), startSectorId.ToString(), endSectorId.ToString(), comparisonProjectId.ToString() }); }
 
-            if (!Information.IsNothing(re4) && re4.Checked)
+            if (!Information.IsNothing(evaluation) && evaluation.Checked)
             {
-                result.Option3Records = Util.ToGenericTableView<TunSectorEvaluationRecord.Inner2>(re4.Master);
+                result.Option3Records = Util.ToGenericTableView<TunSectorEvaluationRecord.Inner2>(evaluation.Master);
             }
 
-            InnerChart re5 = TSMS_API.Inspect.QueryService.QueryTunInjurePercentCal(
+            InnerChart percentChart = TSMS_API.Inspect.QueryService.QueryTunInjurePercentCal(
                 tunnelId, structureId, projectId, startSectorId, endSectorId);
             // The injure-percent result is dereferenced here without a null check, unlike the
             // queries around it.
-            result.Option3Chart = re5.Chart1;
+            result.Option3Chart = percentChart.Chart1;
 
 
-            RecordData re6 = TSMS_API.Inspect.QueryService.QueryTunInjureSizeCal(
+            RecordData sizeStatistics = TSMS_API.Inspect.QueryService.QueryTunInjureSizeCal(
                 tunnelId, structureId, projectId, startSectorId, endSectorId);
             if (debug) { logger.DebugFormat("\n{0}: {1}(tunnelId={2}, structureId={3}, projectId={4}, startSectorId={5}, endSectorId={6})",
                 new[] { "_WebView7.Option4Records", "TSMS_API.Inspect.QueryService.QueryTunInjureSizeCal", tunnelId.ToString(),
                     structureId.ToString(), projectId.ToString(), startSectorId.ToString(), endSectorId.ToString() }); }
 
-            if (!Information.IsNothing(re6) && re6.Checked)
+            if (!Information.IsNothing(sizeStatistics) && sizeStatistics.Checked)
             {
-                result.Option4Records = Util.ToGenericTableView<RecordData.Inner2>(re6.Master);
+                result.Option4Records = Util.ToGenericTableView<RecordData.Inner2>(sizeStatistics.Master);
             }
 
             return result;
@@ -801,23 +801,23 @@ namespace TSMS_API.Web.Inspect
                 int startSectorId = startSectorIds[i];
                 int endSectorId = endSectorIds[i];
 
-                _WebView7 re = _QueryWebView7(tunnelId, structureId, projectId, startSectorId, endSectorId, debug);
+                _WebView7 projectView = _QueryWebView7(tunnelId, structureId, projectId, startSectorId, endSectorId, debug);
 
                 // 拷貝一份到 ImageCache
-                string[] parts0 = { Path.ChangeExtension(re.Option0LeftPic, null), Path.GetExtension(re.Option0LeftPic) };
+                string[] parts0 = { Path.ChangeExtension(projectView.Option0LeftPic, null), Path.GetExtension(projectView.Option0LeftPic) };
                 // Each project's copy gets its loop index added before the extension, so up to
                 // three comparisons do not share one file. For example, "map.png" for index 1
                 // becomes "map_1.png". An existing copy is overwritten, and the view then points
                 // at the copy.
                 string imagePath0 = parts0[0] + "_" + Convert.ToString(i) + parts0[1];
-                File.Copy(re.Option0LeftPic, imagePath0, true);
-                re.Option0LeftPic = imagePath0;
+                File.Copy(projectView.Option0LeftPic, imagePath0, true);
+                projectView.Option0LeftPic = imagePath0;
 
                 // 拷貝一份到 ImageCache
-                string[] parts1 = { Path.ChangeExtension(re.Option1RightPic, null), Path.GetExtension(re.Option1RightPic) };
+                string[] parts1 = { Path.ChangeExtension(projectView.Option1RightPic, null), Path.GetExtension(projectView.Option1RightPic) };
                 string imagePath1 = parts1[0] + "_" + Convert.ToString(i) + parts1[1];
-                File.Copy(re.Option1RightPic, imagePath1, true);
-                re.Option1RightPic = imagePath1;
+                File.Copy(projectView.Option1RightPic, imagePath1, true);
+                projectView.Option1RightPic = imagePath1;
 
 
                 // Only indexes 0, 1 and 2 are stored. Any further entries are still queried and
@@ -825,13 +825,13 @@ namespace TSMS_API.Web.Inspect
                 switch (i)
                 {
                     case 0:
-                        result.project1 = re;
+                        result.project1 = projectView;
                         break;
                     case 1:
-                        result.project2 = re;
+                        result.project2 = projectView;
                         break;
                     case 2:
-                        result.project3 = re;
+                        result.project3 = projectView;
                         break;
                 }
 
@@ -861,15 +861,15 @@ namespace TSMS_API.Web.Inspect
         public static WebView8 QueryWebView8(int structureId, int projectId, DateTime startDate, DateTime endDate, bool debug = true)
         {
             WebView8 result = new WebView8();
-            TunWaterAuxRecord re1 = TSMS_API.Inspect.QueryService.QueryTunWaterAuxInsRecords(structureId, projectId, startDate, endDate);
+            TunWaterAuxRecord waterAuxRecord = TSMS_API.Inspect.QueryService.QueryTunWaterAuxInsRecords(structureId, projectId, startDate, endDate);
             if (debug) { logger.DebugFormat("\n{0}: {1}(structureId={2}, projectId={3}, startDate={4}, endDate={5})",
                 new[] { "WebView8.Records", "TSMS_API.Inspect.QueryService.QueryTunWaterAuxInsRecords", structureId.ToString(),
                     projectId.ToString(), startDate.ToString(), endDate.ToString() }); }
 
             // An unchecked result is treated like a missing one, and no table is built.
-            if (!Information.IsNothing(re1) && re1.Checked)
+            if (!Information.IsNothing(waterAuxRecord) && waterAuxRecord.Checked)
             {
-                result.Records = Util.ToGenericTableView<TunWaterAuxRecord.Inner2>(re1.Master);
+                result.Records = Util.ToGenericTableView<TunWaterAuxRecord.Inner2>(waterAuxRecord.Master);
             }
             return result;
         }
