@@ -325,15 +325,15 @@ namespace TSMS_API.Web.Monitor
 		/// </summary>
 		private static string GetInstallInfo(int tunnelId, int monitorId, int installID, bool debug = true)
 		{
-			var Install = QueryService.QueryMonitorInstallInfo(tunnelId, monitorId, installID);
+			var install = QueryService.QueryMonitorInstallInfo(tunnelId, monitorId, installID);
 			if (debug) logger.Debug(String.Format("\n{0}: {1}(tunnelId={2}, monitorId={3}, installID={4})",
 				"*.InstallInfo",
 				"TSMS_API.Monitor.QueryService.QueryMonitorInstallInfo",
 				tunnelId, monitorId, installID));
-			if (!_VB.Information.IsNothing(Install) && Install.Checked)
+			if (!_VB.Information.IsNothing(install) && install.Checked)
 			{
 				StringBuilder sb = new StringBuilder("");
-				foreach (var rec in Install.Master.Rows)
+				foreach (var rec in install.Master.Rows)
 				{
 					sb.AppendLine("隧道結構體名稱");
 					sb.AppendLine(rec.Data8);
@@ -495,12 +495,12 @@ namespace TSMS_API.Web.Monitor
 			if (!_VB.Information.IsNothing(monitorCrackData) && monitorCrackData.Checked)
 				view3.MonitorCrackData = Util.ToGenericTableView(monitorCrackData.Master);
 
-			var split3DChart = ChartQueryClass.ChartCrackQuery(tunnelId, installId, monitorId, start, end);
+			var crackChart = ChartQueryClass.ChartCrackQuery(tunnelId, installId, monitorId, start, end);
 			if (debug) logger.Debug(String.Format("\n{0}: {1}(tunnelId={2}, installId={3}, monitorId={4}, start={5}, end={6})",
 				"WebView3.TimeChart1",
 				"TSMS_API.Monitor.ChartQueryClass.ChartCrackQuery",
 				tunnelId, installId, monitorId, start, end));
-			view3.TimeChart1 = split3DChart.TimeChart1;
+			view3.TimeChart1 = crackChart.TimeChart1;
 
 			view3.AnnotationRecords = QueryInstrumentRepairList(tunnelId, monitorId, installId, start, end);
 			return view3;
@@ -519,9 +519,8 @@ namespace TSMS_API.Web.Monitor
 
 			view4.InstallInfo = GetInstallInfo(tunnelId, monitorId, installId, true);
 
-			ChartQueryClass.Inner1 split3DChart = null;
-			// split3DChart is dereferenced below without a null check.
-			split3DChart = ChartQueryClass.ChartWPQuery(tunnelId, installId, monitorId, start, end, chartNum, dataStep);
+			// waterChart is dereferenced below without a null check.
+			ChartQueryClass.Inner1 waterChart = ChartQueryClass.ChartWPQuery(tunnelId, installId, monitorId, start, end, chartNum, dataStep);
 			if (debug) logger.Debug(String.Format("\n{0}: {1}(tunnelId={2}, installId={3}, monitorId={4}, start={5}, end={6}, chartNum={7}, dataStep={8})",
 				"WebView4.TimeChart1, WebView4.TimeChart2, WebView4.WarningChart, WebView4.WarningData",
 				"TSMS_API.Monitor.ChartQueryClass.ChartWPQuery",
@@ -531,40 +530,40 @@ namespace TSMS_API.Web.Monitor
 			// for both. Any other value leaves both chart groups empty but still sets the warning
 			// data.
 			if (chartNum == 1 || chartNum == 3)
-			{ //Preasure
-				view4.TimeChart1 = split3DChart.TimeChart1;
-				view4.WarningChart = split3DChart.WarningChart;
+			{ // Pressure
+				view4.TimeChart1 = waterChart.TimeChart1;
+				view4.WarningChart = waterChart.WarningChart;
 
 				// The data query uses this fixed monitor number, not the monitorId argument, so
 				// the table always comes from the pressure series.
-				int monitorNo = 4; // Preasure
-				MonitorCrackdata data1 = QueryService.QueryMonitorDataWP(tunnelId, installId, monitorNo, start, end);
+				int monitorNo = 4; // Pressure
+				MonitorCrackdata waterData = QueryService.QueryMonitorDataWP(tunnelId, installId, monitorNo, start, end);
 				if (debug) logger.Debug(String.Format("\n{0}: {1}(tunnelId={2}, installId={3}, monitorNo={4}, start={5}, end={6})",
 					"WebView4.MonitorWaterData",
 					"TSMS_API.Monitor.QueryService.QueryMonitorDataWP",
 					tunnelId, installId, monitorNo, start, end));
 
-				if (!_VB.Information.IsNothing(data1) && data1.Checked)
-					view4.MonitorWaterData = Util.ToGenericTableView(data1.Master);
+				if (!_VB.Information.IsNothing(waterData) && waterData.Checked)
+					view4.MonitorWaterData = Util.ToGenericTableView(waterData.Master);
 
 			}
 			if (chartNum == 2 || chartNum == 3)
 			{ // Single Water 
-				view4.TimeChart2 = split3DChart.TimeChart2;
+				view4.TimeChart2 = waterChart.TimeChart2;
 				// The data query uses this fixed monitor number, not the monitorId argument.
 				int monitorNo = 5; // SingleWater
-				MonitorSingleWaterdata data1 = QueryService.QueryMonitorDataSingleWA(tunnelId, installId, monitorNo, start, end);
+				MonitorSingleWaterdata singleWaterData = QueryService.QueryMonitorDataSingleWA(tunnelId, installId, monitorNo, start, end);
 				if (debug) logger.Debug(String.Format("\n{0}: {1}(tunnelId={2}, installId={3}, monitorNo={4}, start={5}, end={6})",
 					"WebView4.MonitorSingleWaterData",
 					"TSMS_API.Monitor.QueryService.QueryMonitorDataSingleWA",
 					tunnelId, installId, monitorNo, start, end));
 
-				if (!_VB.Information.IsNothing(data1) && data1.Checked)
-					view4.MonitorSingleWaterData = Util.ToGenericTableView(data1.Master);
+				if (!_VB.Information.IsNothing(singleWaterData) && singleWaterData.Checked)
+					view4.MonitorSingleWaterData = Util.ToGenericTableView(singleWaterData.Master);
 			}
 			// WarningData stays null when the chart query returned no warning rows.
-			if (split3DChart.Master.Rows.Count > 0)
-				view4.WarningData = Util.ToGenericTableView(split3DChart.Master);
+			if (waterChart.Master.Rows.Count > 0)
+				view4.WarningData = Util.ToGenericTableView(waterChart.Master);
 
 			// Rainfall is only attached when a rain installation is chosen, meaning an id greater
 			// than 0. Otherwise both rain fields stay null.
@@ -596,12 +595,12 @@ namespace TSMS_API.Web.Monitor
 				view5.RefImg2 = monitorImage.RefImg2;
 			view5.InstallInfo = GetInstallInfo(tunnelId, monitorId, installId, true);
 
-			ChartQueryClass.Inner1 StackWaterChart = null;
+			ChartQueryClass.Inner1 stackWaterChart = null;
 			// A dataStep of 0 calls the overloads that take no step argument. Any other value is
 			// passed through as the step.
 			if (dataStep == 0)
 			{
-				StackWaterChart = ChartQueryClass.ChartStackWaterQuery(tunnelId, installId, monitorId, start, end);
+				stackWaterChart = ChartQueryClass.ChartStackWaterQuery(tunnelId, installId, monitorId, start, end);
 				if (debug) logger.Debug(String.Format("\n{0}: {1}(tunnelId={2}, installId={3}, monitorId={4}, start={5}, end={6})",
 					"WebView5.TimeChart1, WebView5.TimeChart2",
 					"TSMS_API.Monitor.ChartQueryClass.ChartStackWaterQuery",
@@ -609,14 +608,14 @@ namespace TSMS_API.Web.Monitor
 			}
 			else
 			{
-				StackWaterChart = ChartQueryClass.ChartStackWaterQuery(tunnelId, installId, monitorId, start, end, dataStep);
+				stackWaterChart = ChartQueryClass.ChartStackWaterQuery(tunnelId, installId, monitorId, start, end, dataStep);
 				if (debug) logger.Debug(String.Format("\n{0}: {1}(tunnelId={2}, installId={3}, monitorId={4}, start={5}, end={6}, dataStep={7})",
 					"WebView5.TimeChart1, WebView5.TimeChart2",
 					"TSMS_API.Monitor.ChartQueryClass.ChartStackWaterQuery",
 					tunnelId, installId, monitorId, start, end, dataStep));
 			}
-			view5.TimeChart1 = StackWaterChart.TimeChart1;
-			view5.TimeChart2 = StackWaterChart.TimeChart2;
+			view5.TimeChart1 = stackWaterChart.TimeChart1;
+			view5.TimeChart2 = stackWaterChart.TimeChart2;
 			MonitorStackWaterdata stackWaterData = null;
 			if (dataStep == 0)
 			{
@@ -672,16 +671,16 @@ namespace TSMS_API.Web.Monitor
 						"TSMS_API.API.QueryService.GetHintFigure"
 			));
 
-			var records1 = QueryService.QueryMonitorInstallInfo(tunnelId, monitorTypeId, 0);
+			var installInfo = QueryService.QueryMonitorInstallInfo(tunnelId, monitorTypeId, 0);
 			if (debug) logger.Debug(String.Format("\n{0}: {1}(tunnelId={2}, monitorTypeId={3}, 0)",
 				"WebView6.InstallSectionInfoRecords",
 				"TSMS_API.Monitor.QueryService.QueryMonitorInstallInfo", tunnelId, monitorTypeId));
 
-			// records1 is used without a null check, so the query must return an object. An empty
+			// installInfo is used without a null check, so the query must return an object. An empty
 			// result leaves the field null.
-			if (records1.Checked && records1.Master.Rows.Count > 0)
+			if (installInfo.Checked && installInfo.Master.Rows.Count > 0)
 			{
-				view6.InstallSectionInfoRecords = Util.ToGenericTableView(records1.Master, delegate(int i, object row, ExpandoObject target)
+				view6.InstallSectionInfoRecords = Util.ToGenericTableView(installInfo.Master, delegate(int i, object row, ExpandoObject target)
 				{
 					dynamic newRow = target;
 					switch (i)
@@ -723,7 +722,7 @@ namespace TSMS_API.Web.Monitor
 							// a date.
 							DateTime dt = (DateTime)Util.GetAttr(row, "_Data10");
 							string date = "";
-							if (_VB.Information.IsDate(dt) && DateTime.Compare(dt, new DateTime(599266080000000000)) != 0)
+							if (_VB.Information.IsDate(dt) && DateTime.Compare(dt, new DateTime(1900, 1, 1)) != 0)
 								date = _VB.Conversions.ToString(dt);
 							else
 								date = "-";
@@ -778,14 +777,14 @@ namespace TSMS_API.Web.Monitor
 		public static WebView6_2 QueryWebView6_2(int tunnelId, int monitorTypeId, int installId, bool debug = true)
 		{
 			WebView6_2 view6 = new WebView6_2();
-			var records1 = QueryService.QueryMonitorPointinfoByInstall(tunnelId, monitorTypeId, installId);
+			var pointInfo = QueryService.QueryMonitorPointinfoByInstall(tunnelId, monitorTypeId, installId);
 			if (debug) logger.Debug(String.Format("\n{0}: {1}(tunnelId={2}, monitorTypeId={3}, installId={4})",
 				"WebView6_2.InstallPointInfoRecords",
 				"TSMS_API.Monitor.QueryService.QueryMonitorPointinfoByInstall",
 				tunnelId, monitorTypeId, installId));
-			if (records1.Checked && records1.Master.Rows.Count > 0)
+			if (pointInfo.Checked && pointInfo.Master.Rows.Count > 0)
 			{
-				view6.InstallPointInfoRecords = Util.ToGenericTableView(records1.Master, delegate(int i, object row, ExpandoObject target)
+				view6.InstallPointInfoRecords = Util.ToGenericTableView(pointInfo.Master, delegate(int i, object row, ExpandoObject target)
 				{
 					dynamic newRow = target;
 					switch (i)
