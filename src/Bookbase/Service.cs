@@ -83,18 +83,17 @@ namespace TSMS_API.Web.Bookbase
             // show as zero.
             webView1.StructureInfoRecords = exportStructureTable.Master.ToGenericTableView((i, row, newRow) =>
             {
-                var newRow_ = (ExpandoObject)newRow;
                 var attr = Util.GetAttr<object>(row, "_Data" + (i + 1));
                 // The check only passes when the runtime type is float, so values of other numeric
                 // types keep the default conversion.
                 if (attr != null && attr.GetType().IsAssignableFrom(typeof(float)))
                 {
-                    var attr2 = (float)attr;
-                    IDictionary<string, object> newRow__ = newRow_!;
-                    if (attr2 == 0)
-                        newRow__["Data" + (i + 1)] = "";
+                    var value = (float)attr;
+                    IDictionary<string, object> fields = newRow;
+                    if (value == 0)
+                        fields["Data" + (i + 1)] = "";
                     else
-                        newRow__["Data" + (i + 1)] = attr2.ToString();
+                        fields["Data" + (i + 1)] = value.ToString();
                     return 0;
                 }
 
@@ -144,7 +143,7 @@ namespace TSMS_API.Web.Bookbase
             if (Information.IsNothing(reportDocTable))
                 throw new QueryService.DataNotExistException();
 
-            var qq = reportDocTable.Master.ToGenericTableView((i, row, newRow) =>
+            var table = reportDocTable.Master.ToGenericTableView((i, row, newRow) =>
             {
                 dynamic newRow_ = newRow;
                 switch (i)
@@ -163,7 +162,7 @@ namespace TSMS_API.Web.Bookbase
             });
 
             webView2.ReportDocRecords = new API.TableView<ExpandoObject>();
-            webView2.ReportDocRecords.Headers = qq.Headers;
+            webView2.ReportDocRecords.Headers = table.Headers;
             webView2.ReportDocRecords.Rows = new List<ExpandoObject>();
 
             // The views row i is taken to match source row i, so filtering is done after the whole
@@ -171,11 +170,11 @@ namespace TSMS_API.Web.Bookbase
             for (var i = 0; i < reportDocTable.Master.Rows.Count; i++)
             {
                 var row = reportDocTable.Master.Rows[i];
-                var flag = true;
+                var show = true;
                 // Data3 holds the file name that is matched against the keyword; a null value
                 // throws.
-                if (keyword != null) flag = row.Data3!.Contains(keyword);
-                if (flag) webView2.ReportDocRecords.Rows.Add(qq.Rows[i]);
+                if (keyword != null) show = row.Data3!.Contains(keyword);
+                if (show) webView2.ReportDocRecords.Rows.Add(table.Rows[i]);
             }
 
 
@@ -225,7 +224,7 @@ namespace TSMS_API.Web.Bookbase
             if (Information.IsNothing(builtDrawingTable))
                 throw new QueryService.DataNotExistException();
 
-            var qq = builtDrawingTable.Master.ToGenericTableView((i, row, newRow) =>
+            var table = builtDrawingTable.Master.ToGenericTableView((i, row, newRow) =>
             {
                 dynamic newRow_ = newRow;
                 switch (i)
@@ -242,23 +241,23 @@ namespace TSMS_API.Web.Bookbase
             });
 
             webView3.BuiltDrawingRecords = new API.TableView<ExpandoObject>();
-            webView3.BuiltDrawingRecords.Headers = qq.Headers;
+            webView3.BuiltDrawingRecords.Headers = table.Headers;
             webView3.BuiltDrawingRecords.Rows = new List<ExpandoObject>();
 
             for (var i = 0; i < builtDrawingTable.Master.Rows.Count; i++)
             {
                 var row = builtDrawingTable.Master.Rows[i];
-                var flag = true;
+                var show = true;
                 // A zero or unparseable station in either the filter or the row disables that
                 // bound, so rows without stations always pass.
                 if (startStation != 0 && Conversions.ToInteger(row.Data6) != 0 && row.Data6 != null)
-                    flag = Conversions.ToInteger(row.Data6) >= startStation;
+                    show = Conversions.ToInteger(row.Data6) >= startStation;
                 if (endStation != 0 && Conversions.ToInteger(row.Data7) != 0 && row.Data7 != null)
-                    flag = flag && !(Conversions.ToInteger(row.Data7) > endStation);
+                    show = show && !(Conversions.ToInteger(row.Data7) > endStation);
                 if (keyword != null)
-                    flag = flag && row.Data5!.Contains(keyword); // Data5: Filename
+                    show = show && row.Data5!.Contains(keyword); // Data5: Filename
 
-                if (flag) webView3.BuiltDrawingRecords.Rows.Add(qq.Rows[i]);
+                if (show) webView3.BuiltDrawingRecords.Rows.Add(table.Rows[i]);
             }
 
 
@@ -296,7 +295,7 @@ namespace TSMS_API.Web.Bookbase
             foreach (DataRow row in flatMaintainType.Rows)
             {
                 var typeId = (string)row["type_id"];
-                string? newTypeId;
+                string? parentTypeId;
                 // The first '0' marks where the significant digits end; zeroing the character
                 // before it gives the parent id, so "120" has parent "100" and "100" has none.
                 var index0 = typeId.IndexOf('0');
@@ -304,31 +303,31 @@ namespace TSMS_API.Web.Bookbase
                 {
                     // A type id with no '0' is a leaf whose parent is formed by zeroing its last
                     // character, so "123" has parent "120".
-                    newTypeId = typeId.Substring(0, typeId.Length - 1) + '0';
+                    parentTypeId = typeId.Substring(0, typeId.Length - 1) + '0';
                 }
                 else if (index0 == 0)
                 {
                     // An id that starts with '0' has no parent and ends the chain.
-                    newTypeId = null;
+                    parentTypeId = null;
                 }
                 else
                 {
-                    char[] newTypeId_ = typeId.ToCharArray();
-                    newTypeId_[index0 - 1] = '0';
-                    newTypeId = new string(newTypeId_);
+                    char[] parentTypeIdChars = typeId.ToCharArray();
+                    parentTypeIdChars[index0 - 1] = '0';
+                    parentTypeId = new string(parentTypeIdChars);
                 }
-                flatMaintainTypes[typeId] = new Tuple<DataRow, string?>(row, newTypeId);
+                flatMaintainTypes[typeId] = new Tuple<DataRow, string?>(row, parentTypeId);
             }
 
             var maintainMethod = MaintainData.QueryService.GetMaintainMethodRecords(sectionId, "0");
             webView4.MaintainTypeRecords = new List<WebView4.MaintainType>();
             // Both lengths come from the first row of each table, so every method id and every
             // type id are assumed to share one length, and both tables must hold at least one row.
-            var mMethodLen = maintainMethod.Rows[0]["method_id"].ToString()!.Length;
+            var methodIdLength = maintainMethod.Rows[0]["method_id"].ToString()!.Length;
             // The type id is taken to be a prefix of the method id; this length difference is
             // stripped from each method id to find its type. With 5-character method ids and
             // 3-character type ids, "12304" maps to type "123".
-            var mTypeLen = mMethodLen - flatMaintainType.Rows[0]["type_id"].ToString()!.Length;
+            var methodSuffixLength = methodIdLength - flatMaintainType.Rows[0]["type_id"].ToString()!.Length;
             foreach (DataRow row in maintainMethod.Rows)
             {
                 var methodId = (string)row["method_id"];
@@ -336,7 +335,7 @@ namespace TSMS_API.Web.Bookbase
                 // The keyword is matched against the method name, case-sensitively.
                 if (keyword != null && method.Contains(keyword) == false)
                     continue;
-                var typeId = methodId.Substring(0, methodId.Length - mTypeLen);
+                var typeId = methodId.Substring(0, methodId.Length - methodSuffixLength);
                 var types = new Stack<DataRow>();
                 // Walks from the method's own type up through its parents, pushing each one, so
                 // the stack ends with the top-level type uppermost.
@@ -359,7 +358,7 @@ namespace TSMS_API.Web.Bookbase
                 string? level3 = null;
                 if (types.Count != 0) level2 = (string)types.Pop()["type_name"];
                 if (types.Count != 0) level3 = (string)types.Pop()["type_name"];
-                WebView4.MaintainType item_ = new WebView4.MaintainType
+                WebView4.MaintainType maintainType = new WebView4.MaintainType
                 {
                     Level1 = level1,
                     Level2 = level2,
@@ -376,9 +375,9 @@ namespace TSMS_API.Web.Bookbase
                 var priceInfoTable = MaintainData.QueryService.QueryPriceAnalysisRecords(sectionId, methodId);
                 if (!Information.IsNothing(priceInfoTable))
                     if (priceInfoTable.Master.Rows.Count > 0 && priceInfoTable.Checked == true)
-                        item_.PriceAnalysisRecords = priceInfoTable.Master.ToGenericTableView();
+                        maintainType.PriceAnalysisRecords = priceInfoTable.Master.ToGenericTableView();
 
-                webView4.MaintainTypeRecords.Add(item_);
+                webView4.MaintainTypeRecords.Add(maintainType);
             }
 
             return webView4;
@@ -410,7 +409,7 @@ namespace TSMS_API.Web.Bookbase
             if (Information.IsNothing(photoTable))
                 throw new QueryService.DataNotExistException();
 
-            var qq = photoTable.Master.ToGenericTableView((i, row, newRow) =>
+            var table = photoTable.Master.ToGenericTableView((i, row, newRow) =>
             {
                 dynamic newRow_ = newRow;
                 switch (i)
@@ -427,7 +426,7 @@ namespace TSMS_API.Web.Bookbase
             });
 
             webView5.PhotoRecords = new API.TableView<ExpandoObject>();
-            webView5.PhotoRecords.Headers = qq.Headers;
+            webView5.PhotoRecords.Headers = table.Headers;
             webView5.PhotoRecords.Rows = new List<ExpandoObject>();
 
             for (var i = 0; i < photoTable.Master.Rows.Count; i++)
@@ -438,7 +437,7 @@ namespace TSMS_API.Web.Bookbase
                 if (keyword != null && row.Data2!.Contains(keyword) == false)
                     continue;
 
-                webView5.PhotoRecords.Rows.Add(qq.Rows[i]);
+                webView5.PhotoRecords.Rows.Add(table.Rows[i]);
             }
 
             return webView5;
