@@ -58,12 +58,12 @@ namespace TSMS_API.Web.Geology
             else
                 maxKM = 0;
 
-            float defaultSpecial = 50;
+            float sectionLength = 50;
             // Example: min 1200, max 1500 gives a span of 300, which becomes (1200, 1350). A span
             // of exactly 150 is kept as it is.
             if (maxKM - minKM > 150)
             {
-                maxKM = minKM + defaultSpecial * 3;
+                maxKM = minKM + sectionLength * 3;
             }
             return new KeyValuePair<float, float>(minKM, maxKM);
         }
@@ -93,8 +93,7 @@ namespace TSMS_API.Web.Geology
         {
             var webView = new WebView1();
 
-            float stationAdjust;
-            stationAdjust = TSMS_API.API.Service.FindStationdiffByTsid(structureId);
+            float stationAdjust = TSMS_API.API.Service.FindStationdiffByTsid(structureId);
             if(debug)
             {
                 logger.Debug(string.Format("\n{0}: {1}(structureId={2})", "WebView1.OpStationStart, WebView1.OpStationEnd", "TSMS_API.API.Service.FindStationdiffByTsid", structureId));
@@ -103,21 +102,21 @@ namespace TSMS_API.Web.Geology
             webView.OpStationStart = (startStation + stationAdjust).ToString();
             webView.OpStationEnd = (endStation + stationAdjust).ToString();
 
-            var rrecord = TSMS_API.Geology.QueryService.QueryRMRRecords(structureId, startStation, endStation);
+            var rmrRecord = TSMS_API.Geology.QueryService.QueryRMRRecords(structureId, startStation, endStation);
             if (debug)
             {
                 logger.Debug(string.Format("\n{0}: {1}(structureId={2}, startStation={3}, endStation={4})", "WebView1.RMRRecord", "TSMS_API.Geology.QueryService.QueryRMRRecords", structureId, startStation, endStation));
             }
-            if (Information.IsNothing(rrecord)) throw new TSMS_API.Geology.QueryService.DataNotExistException();
+            if (Information.IsNothing(rmrRecord)) throw new TSMS_API.Geology.QueryService.DataNotExistException();
             // Uses the non-short-circuit '&', so both operands are always evaluated. The table is
             // filled only when there are rows and the result is marked Checked; otherwise
             // RMRRecord stays null.
-            if (rrecord.Master.Rows.Count > 0 & rrecord.Checked)
+            if (rmrRecord.Master.Rows.Count > 0 & rmrRecord.Checked)
             {
                 // The callback runs once per column, with i as the column index, and must return
                 // the next index. Column 11 gets a File path built from the _Data12 attribute, or
                 // an empty string when that attribute is empty.
-                webView.RMRRecord = Util.ToGenericTableView(rrecord.Master, (i, row, newRow) =>
+                webView.RMRRecord = Util.ToGenericTableView(rmrRecord.Master, (i, row, newRow) =>
                 {
                     dynamic item = newRow;
                     switch (i)
@@ -125,7 +124,7 @@ namespace TSMS_API.Web.Geology
                         case 11:
                             string value = (string)Util.GetAttr(row, "_Data12");
                             if (!string.IsNullOrEmpty(value))
-                                item.File = rrecord.RMRPath + @"\" + value + ".pdf";
+                                item.File = rmrRecord.RMRPath + @"\" + value + ".pdf";
                             else
                                 item.File = "";
                             break;
@@ -211,28 +210,28 @@ namespace TSMS_API.Web.Geology
         public static WebView2 QueryWebView2(int tunnelId, bool debug = true)
         {
             var webView = new WebView2();
-            var dr = TSMS_API.Geology.QueryService.QueryGeologyRecords(tunnelId, 0, 0, 0);
+            var geology = TSMS_API.Geology.QueryService.QueryGeologyRecords(tunnelId, 0, 0, 0);
             if (debug)
             {
                 logger.Debug(string.Format("\n{0}: {1}(tunnelId={2}, 0f, 0f, 0)", "WebView2.RefGeoMap, WebView2.RefGeoLegend, WebView2.GeologyInfoList", "TSMS_API.Geology.QueryService.QueryGeologyRecords", tunnelId));
             }
-            if (Information.IsNothing(dr)) 
+            if (Information.IsNothing(geology)) 
             {
                 throw new TSMS_API.Geology.QueryService.DataNotExistException();
             }
             // The legend is copied only together with the map. If there is no map, both stay null.
-            if (!Information.IsNothing(dr.RefGeoMap)) 
+            if (!Information.IsNothing(geology.RefGeoMap)) 
             {
-                webView.RefGeoMap = dr.RefGeoMap;
-                webView.RefGeoLegend = dr.RefGeoLegend;
+                webView.RefGeoMap = geology.RefGeoMap;
+                webView.RefGeoLegend = geology.RefGeoLegend;
             }
 
             webView.GeologyInfoList = new List<WebView2.GeologyInfo>();
             // The list is always non-null and is empty unless there are rows and the result is
             // Checked.
-            if (dr.Master.Rows.Count > 0 & dr.Checked)
+            if (geology.Master.Rows.Count > 0 & geology.Checked)
             {
-                foreach (var row in dr.Master.Rows)
+                foreach (var row in geology.Master.Rows)
                 {
                     var newRow = new WebView2.GeologyInfo();					
                     // Column mapping: Data1–2 are the current stations, Data3–4 the excavation
@@ -264,8 +263,8 @@ namespace TSMS_API.Web.Geology
         public static WebView2_2 QueryWebView2_2(int structureId)
         {
             var webView = new WebView2_2();
-            var dr = TSMS_API.Geology.ChartQueryClass.ChartRockMassQuery(structureId, 0, 0);
-            webView.Chart1 = dr.Chart1;
+            var rockMass = TSMS_API.Geology.ChartQueryClass.ChartRockMassQuery(structureId, 0, 0);
+            webView.Chart1 = rockMass.Chart1;
             return webView;
         }
     }
