@@ -79,7 +79,7 @@ namespace TSMS_API.Web.Patrol
                         emailList = new HashSet<String>(ss);
                     }
 
-                    ClimateInfo ClimateInfo = new ClimateInfo(
+                    ClimateInfo climateInfo = new ClimateInfo(
                         (Int32)r["id"],
                         (String)r["type"],
                         (String)r["summary"],
@@ -90,7 +90,7 @@ namespace TSMS_API.Web.Patrol
                         emailList
 
                     );
-                    climateInfos.Add(ClimateInfo);
+                    climateInfos.Add(climateInfo);
                 }
                 r.Close();
                 conn.Close();

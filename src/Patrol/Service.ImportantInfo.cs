@@ -96,7 +96,7 @@ namespace TSMS_API.Web.Patrol
                 SqlCommand command = new SqlCommand("INSERT INTO [ImportantInfo] (name, date, finished, summary, reportTime) OUTPUT INSERTED.ID VALUES ( @name, @date, @finished, @summary, @reportTime)", conn);
                 command.Parameters.AddWithValue("name", name);
                 command.Parameters.AddWithValue("date", date);
-                command.Parameters.AddWithValue("finished", (object)finished ?? DBNull.Value);
+                command.Parameters.AddWithValue("finished", finished);
                 command.Parameters.AddWithValue("summary", summary);
                 command.Parameters.AddWithValue("reportTime", String.Join(",", reportTime.Select(x => x.ToString()).ToArray()));
 
@@ -111,10 +111,10 @@ namespace TSMS_API.Web.Patrol
             {
                 using var conn = Database.GetConnection();
                 conn.Open();
-                SqlCommand command2 = new SqlCommand("delete from [ImportantInfo] where id=@id", conn);
-                command2.Parameters.AddWithValue("id", id);
+                SqlCommand command = new SqlCommand("delete from [ImportantInfo] where id=@id", conn);
+                command.Parameters.AddWithValue("id", id);
                 bool success = true;
-                if (command2.ExecuteNonQuery() <= 0)
+                if (command.ExecuteNonQuery() <= 0)
                 {
                     success = false;
                 }

@@ -448,35 +448,35 @@ namespace TSMS_API.Web.Patrol
             string authorizationkey = "YOUR-CWB-AUTHORIZATION-KEY";
             var climateInfoDb = new ClimateInfoDAO();
             string workDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            string direcotry = Path.Combine(workDirectory, "static", "xml");
+            string directory = Path.Combine(workDirectory, "static", "xml");
 
             // CheckEarthquakeWeather
             int dataType = 1;
-            var earthquakeXml = DowloadXMLFile(dataType, authorizationkey, direcotry);
+            var earthquakeXml = DowloadXMLFile(dataType, authorizationkey, directory);
 
             Records earthquakeRecords = GetRecords(earthquakeXml, dataType);
-            foreach (Record i in earthquakeRecords._Records)
+            foreach (Record record in earthquakeRecords._Records)
             {
                 // A null result means this station triggered no alert. A non-null list turns on
                 // EnableInspection for the whole feed even when the list is empty.
-                List<KeyValuePair<int, string>> tunnelsnotic = ControlMod.Service.AlertTunByWeather(i.StationName, i.StationCode, i.WeatherValue, i.AlertTime, i.Content, i.DataType);         //在這裡於判斷地震預警
-                if (tunnelsnotic != null)
+                List<KeyValuePair<int, string>> alertedTunnels = ControlMod.Service.AlertTunByWeather(record.StationName, record.StationCode, record.WeatherValue, record.AlertTime, record.Content, record.DataType);         //在這裡於判斷地震預警
+                if (alertedTunnels != null)
                 {
                     earthquakeRecords.EnableInspection = true;
-                    foreach (var tunnelnotic in tunnelsnotic)
+                    foreach (var alertedTunnel in alertedTunnels)
                     {
                         string tunnelSubject = "重要氣候資訊通知";
-                        string tunnelContent = tunnelnotic.Value + "\n本資訊係由國道隧道維護管理系統自動發送通知，無須回覆!";
+                        string tunnelContent = alertedTunnel.Value + "\n本資訊係由國道隧道維護管理系統自動發送通知，無須回覆!";
 
                         // Each tunnel gets its own email, sent to the notifications stored for key
                         // (1, 3) and that tunnel's id.
-                        Email.SendEmails(notificationDb.GetNotificationsWithTunnelId(1, 3, tunnelnotic.Key), notificationSettingsDb.GetNotificationSettings(), tunnelSubject, tunnelContent);
+                        Email.SendEmails(notificationDb.GetNotificationsWithTunnelId(1, 3, alertedTunnel.Key), notificationSettingsDb.GetNotificationSettings(), tunnelSubject, tunnelContent);
 
                         // HashSets keep a tunnel or message reached by several stations to one
                         // entry in the stored lists.
-                        earthquakeRecords.NotifiedTunnels.Add(tunnelnotic.Key);
+                        earthquakeRecords.NotifiedTunnels.Add(alertedTunnel.Key);
                         // NotifiedEmails collects the alert message texts, not email addresses.
-                        earthquakeRecords.NotifiedEmails.Add(tunnelnotic.Value);
+                        earthquakeRecords.NotifiedEmails.Add(alertedTunnel.Value);
 
                     }
                 }
@@ -497,27 +497,27 @@ namespace TSMS_API.Web.Patrol
 
             // CheckRainWeather
             dataType = 2;
-            var rainXml = DowloadXMLFile(dataType, authorizationkey, direcotry);
+            var rainXml = DowloadXMLFile(dataType, authorizationkey, directory);
             Records rainRecords = GetRecords(rainXml, dataType);
-            foreach (Record i in rainRecords._Records)
+            foreach (Record record in rainRecords._Records)
             {
                 //在這裡於判斷降雨預警
-                List<KeyValuePair<int, string>> tunnelsnotic = ControlMod.Service.AlertTunByWeather(i.StationName, i.StationCode, i.WeatherValue, i.AlertTime, i.Content, i.DataType);
-                if (tunnelsnotic != null)
+                List<KeyValuePair<int, string>> alertedTunnels = ControlMod.Service.AlertTunByWeather(record.StationName, record.StationCode, record.WeatherValue, record.AlertTime, record.Content, record.DataType);
+                if (alertedTunnels != null)
                 {
                     rainRecords.EnableInspection = true;
-                    foreach (var tunnelnotic in tunnelsnotic)
+                    foreach (var alertedTunnel in alertedTunnels)
                     {
                          
                         string tunnelSubject = "重要氣候資訊通知";
                         // Unlike the earthquake mail, the rainfall mail has no auto-sent footer
                         // added.
-                        string tunnelContent = tunnelnotic.Value;
+                        string tunnelContent = alertedTunnel.Value;
 
-                        Email.SendEmails(notificationDb.GetNotificationsWithTunnelId(1, 3, tunnelnotic.Key), notificationSettingsDb.GetNotificationSettings(), tunnelSubject, tunnelContent);
+                        Email.SendEmails(notificationDb.GetNotificationsWithTunnelId(1, 3, alertedTunnel.Key), notificationSettingsDb.GetNotificationSettings(), tunnelSubject, tunnelContent);
 
-                        rainRecords.NotifiedTunnels.Add(tunnelnotic.Key);
-                        rainRecords.NotifiedEmails.Add(tunnelnotic.Value);
+                        rainRecords.NotifiedTunnels.Add(alertedTunnel.Key);
+                        rainRecords.NotifiedEmails.Add(alertedTunnel.Value);
 
                     }
                 }
@@ -606,37 +606,37 @@ namespace TSMS_API.Web.Patrol
         {
             var notificationDb = new NotificationDAO();
             var notificationSettingsDb = new NotificationSettingsDAO();
-            string sresult = "通知隧道：";
+            string result = "通知隧道：";
             bool first = true;
-            List<KeyValuePair<int, string>> tunnelsnotic = ControlMod.Service.AlertTunByInjureInfo();
-            foreach (var tunnelnotic in tunnelsnotic)
+            List<KeyValuePair<int, string>> alertedTunnels = ControlMod.Service.AlertTunByInjureInfo();
+            foreach (var alertedTunnel in alertedTunnels)
             {
                 string tunnelSubject = "隧道襯砌異狀統計資料";
-                string tunnelContent = tunnelnotic.Value + "\n本資訊係由國道隧道維護管理系統自動發送通知，無須回覆!";
+                string tunnelContent = alertedTunnel.Value + "\n本資訊係由國道隧道維護管理系統自動發送通知，無須回覆!";
                 if (first)
                 {
-                    sresult = sresult +API.Service.GetTunNameByTunid(tunnelnotic.Key);
+                    result = result +API.Service.GetTunNameByTunid(alertedTunnel.Key);
                     first = false;
                 }
                 
                 else
                 {
-                    sresult = sresult + "、" + API.Service.GetTunNameByTunid(tunnelnotic.Key);
+                    result = result + "、" + API.Service.GetTunNameByTunid(alertedTunnel.Key);
                 }
 
-                Email.SendEmails(notificationDb.GetNotificationsWithTunnelId(1, 4, tunnelnotic.Key), notificationSettingsDb.GetNotificationSettings(), tunnelSubject, tunnelContent);
+                Email.SendEmails(notificationDb.GetNotificationsWithTunnelId(1, 4, alertedTunnel.Key), notificationSettingsDb.GetNotificationSettings(), tunnelSubject, tunnelContent);
 
 
             }
 
-            return sresult;
+            return result;
         }
 
 
         /// <summary>
-        /// Retrieve record feilds from weather station xml.
+        /// Retrieve record fields from weather station xml.
         /// </summary>
-        /// <param name="xml">weather station xml azs path</param>
+        /// <param name="xml">weather station xml path</param>
         /// <returns></returns>
         public static Records GetRecords(string xml , int dataType)
         {
@@ -723,12 +723,12 @@ namespace TSMS_API.Web.Patrol
         }
 
         /// <summary>
-        /// Writes to direcotry, which must already exist, and returns the path of the saved XML.
+        /// Writes to directory, which must already exist, and returns the path of the saved XML.
         /// Names carry a timestamp to the second, so two runs within the same second overwrite each
         /// other's file. The earthquake feed arrives as a zip and is unpacked; rainfall is saved as
         /// XML directly.
         /// </summary>
-        public static string DowloadXMLFile(int dataType, string authorizationkey, string direcotry)
+        public static string DowloadXMLFile(int dataType, string authorizationkey, string directory)
         {
             string fileName ="";
             string time = DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss");
@@ -737,25 +737,25 @@ namespace TSMS_API.Web.Patrol
 
             if (dataType == 1) // 地震
             {
-                fileName = Path.Combine(direcotry, time + "_earthquake.xml");
+                fileName = Path.Combine(directory, time + "_earthquake.xml");
                 // The fixed temp.zip name means runs that overlap share and overwrite one archive.
-                string temppath_Eq = Path.Combine(direcotry, "temp.zip");
-                string filepath_Eq = url + "&dataid=E-A0015-001";
+                string zipPath = Path.Combine(directory, "temp.zip");
+                string earthquakeUrl = url + "&dataid=E-A0015-001";
 
                 using (WebClient client = new WebClient())
                 {
-                    client.DownloadFile(filepath_Eq, temppath_Eq);
+                    client.DownloadFile(earthquakeUrl, zipPath);
                 }
-                UnSingleZipFile(temppath_Eq, fileName);
-                File.Delete(temppath_Eq);
+                UnSingleZipFile(zipPath, fileName);
+                File.Delete(zipPath);
             }
             else // 雨量
             {
-                fileName = Path.Combine(direcotry, time + "_rain.xml");
-                string filepath = url + "&dataid=O-A0002-001";
+                fileName = Path.Combine(directory, time + "_rain.xml");
+                string rainUrl = url + "&dataid=O-A0002-001";
                 using (WebClient client = new WebClient())
                 {
-                    client.DownloadFile(filepath, fileName);
+                    client.DownloadFile(rainUrl, fileName);
                 }
             }
             return fileName;
@@ -770,13 +770,13 @@ namespace TSMS_API.Web.Patrol
         /// <param name="filename"></param>
         public static void UnSingleZipFile(string path, string filename)
         {
-            string name = Path.GetDirectoryName(path);
-            string _filename = Path.GetFileName(filename);
+            string directory = Path.GetDirectoryName(path);
+            string entryName = Path.GetFileName(filename);
             using (var zip = Ionic.Zip.ZipFile.Read(path))
             {
                 ZipEntry e = zip.Entries.ElementAt(0);
-                e.FileName = _filename;
-                e.Extract(name, ExtractExistingFileAction.OverwriteSilently);
+                e.FileName = entryName;
+                e.Extract(directory, ExtractExistingFileAction.OverwriteSilently);
             }
 
         }
