@@ -40,8 +40,7 @@ namespace TSMS_API.Web
             {
                 // Create truncates a file that appeared after the exists check. FileShare.Read
                 // lets readers open it during the write.
-                var mode = System.IO.FileMode.Create;
-                file = new FileStream(path, mode, System.IO.FileAccess.Write, System.IO.FileShare.Read);
+                file = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read);
                 file.Write(bytes, 0, bytes.Length);
             }
             finally

@@ -11,7 +11,7 @@ namespace TSMS_API.Web.Notification
         /// </summary>
         public NotificationSettings GetNotificationSettings()
         {
-            NotificationSettings obj = new NotificationSettings();
+            NotificationSettings settings = new NotificationSettings();
 
             using SqlConnection conn = TSMS_API.Web.Database.GetConnection();
             conn.Open();
@@ -26,22 +26,22 @@ namespace TSMS_API.Web.Notification
                 switch (key)
                 {
                     case "mailFrom":
-                        obj.MailFrom = value;
+                        settings.MailFrom = value;
                         break;
                     case "mailPwd":
-                        obj.MailPwd = value;
+                        settings.MailPwd = value;
                         break;
                     case "serverAddress":
-                        obj.ServerAddress = value;
+                        settings.ServerAddress = value;
                         break;
                     case "serverPort":
-                        obj.ServerPort = Convert.ToInt32(value);
+                        settings.ServerPort = Convert.ToInt32(value);
                         break;
                     case "enableSSL":
-                        obj.EnableSSL = Convert.ToBoolean(value);
+                        settings.EnableSSL = Convert.ToBoolean(value);
                         break;
                     case "senderName":
-                        obj.SenderName = value;
+                        settings.SenderName = value;
                         break;
                 }
             }
@@ -49,7 +49,7 @@ namespace TSMS_API.Web.Notification
             dr.Close();
             conn.Close();
 
-            return obj;
+            return settings;
         }
 
         /// <summary>

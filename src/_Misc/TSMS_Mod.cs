@@ -17,14 +17,12 @@ namespace TSMS_API.Web._Misc
         /// </summary>
         public static string GetStaStr(float sta)
         {
-            string res = "";
-            int num = (int)Math.Round(Math.Floor(sta / 1000));
-            float s = Conversions.ToSingle(
+            int thousands = (int)Math.Round(Math.Floor(sta / 1000));
+            float remainder = Conversions.ToSingle(
                 Strings.FormatNumber(
-                    (object)(sta - num * 1000), 2, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault)
+                    sta - thousands * 1000, 2, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault)
             );
-            res = res + num.ToString() + " + " + s.ToString();
-            return res;
+            return thousands.ToString() + " + " + remainder.ToString();
         }
     }
 }

@@ -33,13 +33,13 @@ namespace TSMS_API.Web._VB
 		internal static bool IsHexOrOctValue(string Value, ref long i64Value)
 		{
 			int index = 0;
-			int other = Value.Length;
-			while ((index < other))
+			int length = Value.Length;
+			while ((index < length))
 			{
 				char ch = Value[index];
 				// The bound needs at least one character after the prefix letter, so "&H" alone
 				// returns false.
-				if (((ch == '&') && ((index + 2) < other)))
+				if (((ch == '&') && ((index + 2) < length)))
 				{
 					ch = char.ToLower(Value[(index + 1)], CultureInfo.InvariantCulture);
 					string str = ToHalfwidthNumbers(Value.Substring((index + 2)), GetCultureInfo());
@@ -71,11 +71,11 @@ namespace TSMS_API.Web._VB
 		internal static bool IsHexOrOctValue(string Value, ref ulong ui64Value)
 		{
 			int index = 0;
-			int other = Value.Length;
-			while ((index < other))
+			int length = Value.Length;
+			while ((index < length))
 			{
 				char ch = Value[index];
-				if (((ch == '&') && ((index + 2) < other)))
+				if (((ch == '&') && ((index + 2) < length)))
 				{
 					ch = char.ToLower(Value[(index + 1)], CultureInfo.InvariantCulture);
 					string str = ToHalfwidthNumbers(Value.Substring((index + 2)), GetCultureInfo());
