@@ -105,9 +105,9 @@ namespace TSMS_API.API
         {
             var info = FindMaxMinStationInfo(structureId);
             if (info == null) return "";
-            Func<float, string> k = s => Math.Floor(s / 1000).ToString(CultureInfo.InvariantCulture) + "K+" +
+            Func<float, string> format = s => Math.Floor(s / 1000).ToString(CultureInfo.InvariantCulture) + "K+" +
                 (s - Math.Floor(s / 1000) * 1000).ToString("000.##", CultureInfo.InvariantCulture);
-            return k(info[0].Value) + " ~ " + k(info[1].Value);
+            return format(info[0].Value) + " ~ " + format(info[1].Value);
         }
 
         private static List<KeyValuePair<int, string>> Projects(int kind, int tunnelId, int structureId, int structureTypeId = 0) =>
